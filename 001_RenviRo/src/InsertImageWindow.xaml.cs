@@ -206,7 +206,8 @@ namespace RenviRo
         private void Init()
         {
             Bitmap bitmap = ImageSourceToBitmap(this.img_source.Source);
-            this.originalMagickImage = new MagickImage(bitmap);
+            System.IO.MemoryStream stream = new System.IO.MemoryStream(); bitmap.Save(stream, ImageFormat.Png); stream.Position = 0;
+            this.originalMagickImage = new MagickImage(stream);
         }
         public Bitmap ImageSourceToBitmap(ImageSource imageSource)
         {
@@ -242,7 +243,7 @@ namespace RenviRo
                 // A fresh copy of the untouched original is modulated on every move, so repeated
                 // slider changes never stack. Modulate takes percentages where 100 leaves a
                 // channel unchanged, so 0–200 on the slider spans none to double.
-                using (MagickImage image = new MagickImage((IMagickImage)originalMagickImage))
+                using (MagickImage image = new MagickImage(originalMagickImage))
                 {
                     image.Modulate(brightness, saturation, hue);
                     var bitmapSource = image.ToBitmapSource();
@@ -265,7 +266,7 @@ namespace RenviRo
                 // at 100.
                 Percentage saturation = new Percentage(e.NewValue);
                 Percentage hue = new Percentage(100);
-                using (MagickImage image = new MagickImage((IMagickImage)originalMagickImage))
+                using (MagickImage image = new MagickImage(originalMagickImage))
                 {
                     image.Modulate(brightness, saturation, hue);
                     var bitmapSource = image.ToBitmapSource();

@@ -44,7 +44,6 @@ using OBMETIAPrintEngine;
 using System.Xml.Serialization;
 using RenviRo.PrepressWindow;
 using System.Windows.Threading;
-using Aspose.Cells;
 using System.Web.UI;
 using System.Windows.Markup;
 using System.Windows;
