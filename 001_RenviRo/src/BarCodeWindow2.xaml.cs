@@ -12,7 +12,6 @@ using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using System.IO;
-using RenviRo.BasicHelper;
 using TorveRex;
 
 namespace RenviRo {

@@ -17,7 +17,7 @@ using System.Windows.Shapes;
 using System.Drawing.Imaging;
 using System.Printing;
 using ICSharpCode.SharpZipLib.Zip;
-using ICSharpCode.SharpZipLib.Checksums;
+using ICSharpCode.SharpZipLib.Checksum;
 using ICSharpCode.SharpZipLib.GZip;
 using NPOI.XWPF.UserModel;
 using System.Xaml;

@@ -1,7 +1,6 @@
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using RenviRo;
-using RenviRo.FixedPage;
 using TorveRex;
 using System;
 using System.Collections.Generic;

@@ -1,4 +1,3 @@
-using DataBase.Tools;
 using System;
 using System.IO;
 using System.Text;

@@ -279,8 +279,8 @@ namespace RenviRo.Tools
                 {
                     flag = j % 8;
                     // A byte is emitted at the start of each 8-pixel group, from the bits of the
-                    // previous group. The first write lands on pic[3], which the header assignment
-                    // below overwrites.
+                    // previous group, and the last group after the loop. The first write lands on
+                    // pic[3], which the header assignment below overwrites.
                     if (flag == 0)
                     {
                         pic[count++] = bitArr2Byte(bits);
@@ -291,6 +291,7 @@ namespace RenviRo.Tools
                     bits[flag] = isDot(c1);
                 }
             }
+            pic[count] = bitArr2Byte(bits);
             pic[0] = (byte)(kx % 256);
             pic[1] = (byte)(kx / 256);
             pic[2] = (byte)(h % 256);
@@ -332,6 +333,7 @@ namespace RenviRo.Tools
                     bits[flag] = isDot(c1);
                 }
             }
+            pic[count] = bitArr2Byte(bits);
             pic[0] = (byte)(kx % 256);
             pic[1] = (byte)(kx / 256);
             pic[2] = (byte)(ky % 256);

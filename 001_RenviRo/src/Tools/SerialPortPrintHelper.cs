@@ -131,8 +131,8 @@ namespace RenviRo.Tools
             // branch below.
             double chandu = 0; // 长度
             if (Global.printerInfoModel.checkPrinterName.Equals("PELLANIX-M110")) {
-                TorveRex.PrinterM110 printer = new TorveRex.PrinterM110();
-                chandu = printer.maxWidth;
+                TorveRex.PrinterM110 printerM110 = new TorveRex.PrinterM110();
+                chandu = printerM110.maxWidth;
             }
 
             // 截屏视图
@@ -394,8 +394,8 @@ namespace RenviRo.Tools
             double chandu = 0; // 长度
             if (Global.printerInfoModel.checkPrinterName.Equals("PELLANIX-M110"))
             {
-                TorveRex.PrinterM110 printer = new TorveRex.PrinterM110();
-                chandu = printer.maxWidth;
+                TorveRex.PrinterM110 printerM110 = new TorveRex.PrinterM110();
+                chandu = printerM110.maxWidth;
             }
 
             // 截屏视图
