@@ -1,0 +1,127 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Drawing.Printing;
+using System.Printing;
+using System.Windows.Controls;
+using TorveRex;
+
+namespace RenviRo.Tools
+{
+    /// <summary>
+    /// 通过Windows驱动打印的打印机(QY-M3、QY-D68、QY-M210)
+    /// </summary>
+    public class DriverPrinterHelper
+    {
+        /// <summary>
+        /// Windows中安装的打印机名称
+        /// </summary>
+        public string DriverName { get; private set; }
+
+        protected DriverPrinterHelper(string driverName)
+        {
+            DriverName = driverName;
+        }
+
+        /// <summary>
+        /// 打印机是否可以打印(未脱机、无错误、未暂停)；未安装时为 false
+        /// </summary>
+        public bool GetCheckOnline()
+        {
+            try
+            {
+                PrintQueue queue = new LocalPrintServer().GetPrintQueue(DriverName);
+                queue.Refresh();
+                return !queue.IsOffline && !queue.IsNotAvailable && !queue.IsInError && !queue.IsPaused;
+            }
+            catch (Exception)
+            {
+                return false;
+            }
+        }
+
+        /// <summary>
+        /// 标签按 scale 倍截图后送打印机：标签尺寸(宽 PageSize，长 LableLength，毫米)、方向、无边距，每份一页
+        /// </summary>
+        protected void Print(Grid printGrid, PrinterModel printerModel, double scale)
+        {
+            Bitmap label = ControlToImageConverter.CreateNotRanderElementScreenshot(printGrid, true, scale);
+            Queue<Bitmap> pages = new Queue<Bitmap>(GetPages(label, printerModel));
+            PrintDocument document = new PrintDocument();
+            document.PrinterSettings.PrinterName = DriverName;
+            document.DefaultPageSettings.Landscape = printerModel.LabelHorizontal;
+            // 纸张尺寸以百分之一英寸计
+            double widthMm = double.Parse(printerModel.PageSize.Split('m')[0]);
+            document.DefaultPageSettings.PaperSize = new PaperSize(printerModel.PageSize, (int)Math.Round(widthMm / 0.254), (int)Math.Round(printerModel.LableLength / 0.254));
+            document.DefaultPageSettings.Margins = new Margins(0, 0, 0, 0);
+            document.PrintPage += (sender, e) =>
+            {
+                e.Graphics.DrawImage(pages.Dequeue(), e.PageBounds);
+                e.HasMorePages = pages.Count > 0;
+            };
+            document.Print();
+        }
+
+        /// <summary>
+        /// 每份一页(至少一页)：标签图片，镜像时左右翻转
+        /// </summary>
+        public static List<Bitmap> GetPages(Bitmap label, PrinterModel printerModel)
+        {
+            Bitmap page = (Bitmap)label.Clone();
+            if (printerModel.isMirrir)
+            {
+                page.RotateFlip(RotateFlipType.RotateNoneFlipX);
+            }
+            List<Bitmap> pages = new List<Bitmap>();
+            for (int i = 0; i < Math.Max(1, printerModel.CopyNumber); i++)
+            {
+                pages.Add(page);
+            }
+            return pages;
+        }
+    }
+
+    public class M3Helper : DriverPrinterHelper
+    {
+        public M3Helper() : base("DP23 Label Printer")
+        {
+        }
+
+        /// <summary>
+        /// 已安装M3打印机时返回 "QY-M3"，否则为空
+        /// </summary>
+        public string CheckM3()
+        {
+            return new OuterachDriveHelper().GetOuterachDrive().Contains("QY-M3") ? "QY-M3" : "";
+        }
+
+        public void PrintByM3(Grid printGrid, PrinterModel printerModel, double scale)
+        {
+            Print(printGrid, printerModel, scale);
+        }
+    }
+
+    public class D68Helper : DriverPrinterHelper
+    {
+        public D68Helper() : base("D68 Label Printer")
+        {
+        }
+
+        public void PrintByD68(Grid printGrid, PrinterModel printerModel, double scale)
+        {
+            Print(printGrid, printerModel, scale);
+        }
+    }
+
+    public class M210Helper : DriverPrinterHelper
+    {
+        public M210Helper() : base("TSC TTP-245")
+        {
+        }
+
+        public void PrintByM210(Grid printGrid, PrinterModel printerModel, double scale)
+        {
+            Print(printGrid, printerModel, scale);
+        }
+    }
+}
