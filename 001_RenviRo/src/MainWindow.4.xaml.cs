@@ -280,10 +280,11 @@ namespace RenviRo
                     LabelHorizontal = isHorizontal,
                     IsAutoLenth = isAutoLength
                 };
-                PrintSetWindow printSetWindow = new PrintSetWindow(printerModel);
+                PrinterWindow printSetWindow = new PrinterWindow(printerModel);
                 printSetWindow.Owner = this;
                 printSetWindow.ShowInTaskbar = false;
                 printSetWindow.TransfEvent += PrintSetWindow_TransfEvent;
+                printSetWindow.TransfEventPrint += PrinterWindow_TransfEventPrint;
                 printSetWindow.ShowDialog();
             }
         }

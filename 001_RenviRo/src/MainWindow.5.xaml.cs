@@ -183,6 +183,7 @@ namespace RenviRo
             Item.TransfEvent += new TabControlWithClose.UCTabItemWithClose.TransfDelegate(Item_TransfEvent);
             string timeID = System.DateTime.Now.ToString("yyyyMMddHHmmssffff");
             UserControlDemo.UC_AddLable addLable = new UserControlDemo.UC_AddLable() { Name = "addLable" + timeID, Margin = new Thickness(-3), HorizontalAlignment = HorizontalAlignment.Left, VerticalAlignment = VerticalAlignment.Top };
+            addLable.TransfEventClearCheck += AddLable_TransfEventClearCheck;
             Item.Content = addLable;
             tabControl_1.Items.Add(Item);
             tabControl_1.SelectedItem = Item;

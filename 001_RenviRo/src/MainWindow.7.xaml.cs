@@ -459,7 +459,7 @@ namespace RenviRo
                                 sequenceTextModel.SourceText = textPropertyModel.SourceText;//自增起始数
                             }
                         }
-                        SequenceTextWindow sequenceTextWindow = new SequenceTextWindow(sequenceTextModel);
+                        AutoTextWindow sequenceTextWindow = new AutoTextWindow(sequenceTextModel);
                         sequenceTextWindow.Owner = this;
 
                         sequenceTextWindow.ShowInTaskbar = false;

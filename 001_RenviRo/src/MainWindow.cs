@@ -74,6 +74,7 @@ namespace RenviRo
 
                     var date = DateTime.Now.ToString("yyyyMMddHHmmssffff"); ;
                     var u = new UC_AddLable { Name = "addLable" + date, Margin = new Thickness(-3), HorizontalAlignment = HorizontalAlignment.Left, VerticalAlignment = VerticalAlignment.Top };
+                    u.TransfEventClearCheck += AddLable_TransfEventClearCheck;
                     tabItem.Content = u;
                     tabControl_1.Items.Add(tabItem);
                     tabControl_1.SelectedItem = tabItem;

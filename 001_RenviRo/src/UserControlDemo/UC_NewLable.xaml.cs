@@ -1,4 +1,3 @@
-using LocalPrinterHook;
 using Newtonsoft.Json.Linq;
 using RenviRo.Tools;
 using TorveRex;
