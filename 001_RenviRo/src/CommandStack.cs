@@ -75,14 +75,14 @@ namespace RenviRo
         /// <summary>
         /// 添加Undo操作
         /// </summary>
-        public static void AddUndo(FrameworkElement felement, CommandTypes commandType, object[] obj = null)
+        public static void AddUndo(FrameworkElement felement, CommandTypes commandType, params object[] obj)
         {
             // Pushes only onto UndoStack and leaves RedoStack untouched. The stacks are
             // non-generic, so readers must cast each entry back to CommandInfo.
             CommandInfo info = new CommandInfo();
             info.Felement = felement;
             info.CommandType = commandType;
-            // obj defaults to null, so code reading Object must allow for a null array.
+            // obj is an empty array when no values are passed, so code reading Object must check its length.
             info.Object = obj;
             UndoStack.Push(info);
         }
@@ -132,7 +132,7 @@ namespace RenviRo
         /// <summary>
         /// 添加Undo操作
         /// </summary>
-        public static void AddSerializeUndo(FrameworkElement felement, CommandTypes commandType, System.Data.DataTable oldDt, System.Data.DataTable newDt, object[] obj = null)
+        public static void AddSerializeUndo(FrameworkElement felement, CommandTypes commandType, System.Data.DataTable oldDt, System.Data.DataTable newDt, params object[] obj)
         {
             CommandInfo info = new CommandInfo();
             info.Felement = felement;

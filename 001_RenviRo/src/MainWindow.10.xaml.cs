@@ -1,6 +1,5 @@
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using RenviRo.Class;
 using RenviRo.Tools;
 using TorveRex;
 using System;
@@ -77,7 +76,7 @@ namespace RenviRo
         /// <summary>
         /// The angle parameter is not read. Orientation comes only from isHorizontal.
         /// </summary>
-        private void SetTextOrient(double angle)
+        private void SetLableOrient(double angle = 0)
         {
             Grid grid = GetPrintGrid();
             if (grid != null)

@@ -1,10 +1,6 @@
 using Microsoft.SqlServer.Server;
 using Microsoft.Win32;
 using Newtonsoft.Json.Linq;
-using RenviRo.Model;
-using QCmd;
-using ValraLio;
-using QuickZip;
 using System;
 using System.Linq;
 using System.Data.SqlClient;

@@ -2,7 +2,6 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Data.SqlTypes;
-using DothanTech.LPAPI;
 using System.Threading;
 using System.IO.Ports;
 

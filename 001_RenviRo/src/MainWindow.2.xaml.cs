@@ -619,7 +619,7 @@ namespace RenviRo
         /// 向打印区域插入文本框
         /// </summary>
         /// <param name="colText"></param>
-        private void SetWordOld(string colText, string colName, double top, double left, bool isColName, double right = 0, double bottom = 0)
+        private void SetWord(string colText, string colName, double top, double left, bool isColName, double right = 0, double bottom = 0)
         {
             Global.isEdit = true;
             isNewWord = true;

@@ -1,8 +1,6 @@
-using DothanTech.LPAPI;
 using Newtonsoft.Json;
 using RenviRo.Tools;
 using RenviRo.UserControlDemo;
-using RenviRo.Utls;
 using TorveRex;
 using System;
 using System.Collections.Generic;

@@ -5,7 +5,6 @@ using NPOI.HPSF;
 using NPOI.HSSF.Util;
 using NPOI.SS.Util;
 using NPOI.XSSF.UserModel;
-using RenviRo.OBMETIAInteractive;
 using TorveRex;
 using System;
 using System.Collections.Generic;

@@ -1,6 +1,4 @@
 using BarcodeLib;
-using DothanTech.LPAPI;
-using LabelSocket;
 using TorveRex;
 using System;
 using System.Collections.Generic;

@@ -71,6 +71,16 @@ namespace RenviRo.Tools
             return buff;
         }
 
+        /// <summary>
+        /// 把 Base64 文本(如 Encoded 的结果)还原为字节写入文件；File2Bytes 读出后转 Base64 即得原文本
+        /// </summary>
+        /// <param name="str">Base64 文本</param>
+        /// <param name="path">文件路径</param>
+        public void Base64ToFile(string str, string path)
+        {
+            File.WriteAllBytes(path, Convert.FromBase64String(str));
+        }
+
         public Bitmap base64ToImage(string dataURL)
         {
             // Everything up to the first comma, such as a data-URL prefix, is stripped. Without a

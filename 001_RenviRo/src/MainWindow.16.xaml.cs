@@ -1,0 +1,629 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.IO;
+using System.Linq;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Controls.Primitives;
+using System.Windows.Documents;
+using System.Windows.Input;
+using System.Windows.Media;
+using Newtonsoft.Json.Linq;
+using RenviRo.Tools;
+using RenviRo.UserControlDemo;
+using TabControlWithClose;
+using TorveRex;
+
+namespace RenviRo
+{
+    /// <summary>
+    /// MainWindow.xaml 的交互逻辑：标签面板、保存与打开、数据行
+    /// </summary>
+    public partial class MainWindow : Window
+    {
+        #region 标签面板
+        /// <summary>
+        /// 当前布局选项卡的纸张预览面板(UC_AddLable > Grid > ScrollViewer > Grid > printP > printPreview)，没有选项卡时为 null
+        /// </summary>
+        private Grid GetPrintPreviewGrid()
+        {
+            UCTabItemWithClose tabItem = tabControl_1.SelectedItem as UCTabItemWithClose;
+            UC_AddLable addLable = tabItem == null ? null : tabItem.Content as UC_AddLable;
+            if (addLable == null)
+            {
+                return null;
+            }
+            Grid gridPanel = (addLable.Content as Grid).Children[0] as Grid;
+            Grid gridContent = (gridPanel.Children[0] as ScrollViewer).Content as Grid;
+            Grid gridP = gridContent.Children.OfType<Grid>().FirstOrDefault();
+            return gridP == null ? null : gridP.Children.OfType<Grid>().FirstOrDefault();
+        }
+
+        /// <summary>
+        /// 当前布局选项卡的打印面板(printPreview > gridRec > 打印Grid)，没有选项卡时为 null
+        /// </summary>
+        private Grid GetPrintGrid()
+        {
+            Grid preview = GetPrintPreviewGrid();
+            Grid gridRec = preview == null ? null : preview.Children.OfType<Grid>().FirstOrDefault();
+            return gridRec == null ? null : gridRec.Children.OfType<Grid>().FirstOrDefault();
+        }
+
+        /// <summary>
+        /// 标尺：两个 WindowsFormsHost 第一次加载时放入 setRulerControl 生成的标尺
+        /// </summary>
+        private void wfh_Ruler_Loaded(object sender, RoutedEventArgs e)
+        {
+            if (rulerControl1 == null)
+            {
+                setRulerControl();
+                wfh_RulerH.Child = rulerControl1;
+                wfh_RulerV.Child = rulerControl2;
+            }
+        }
+        #endregion
+
+        #region 文本框
+        /// <summary>
+        /// 点击文本框：记为当前文本框，DockPanel 中的文本框同时选中其面板
+        /// </summary>
+        private void Rtb_PreviewMouseLeftButtonDown(object sender, MouseButtonEventArgs e)
+        {
+            RichTextBox richTextBox = sender as RichTextBox;
+            if (richTextBox != null)
+            {
+                checkRichTextBoxName = richTextBox.Name;
+                rtbLastText = new TextRange(richTextBox.Document.ContentStart, richTextBox.Document.ContentEnd).Text;
+                if (richTextBox.Parent is DockPanel)
+                {
+                    GridWords_MouseLeftButtonDown(richTextBox.Parent, e);
+                }
+                SetAlignIsEnabled();
+            }
+        }
+
+        /// <summary>
+        /// 文本框加载后记录原文；新插入的文本框获得焦点以便直接输入
+        /// </summary>
+        private void Rtb_Loaded(object sender, RoutedEventArgs e)
+        {
+            RichTextBox richTextBox = sender as RichTextBox;
+            if (richTextBox != null)
+            {
+                rtbLastText = new TextRange(richTextBox.Document.ContentStart, richTextBox.Document.ContentEnd).Text;
+                if (isNewWord)
+                {
+                    isNewWord = false;
+                    richTextBox.Focus();
+                }
+            }
+        }
+
+        /// <summary>
+        /// 点击直线、形状、日期的内容：记下其中的文本框，双击打开属性窗口
+        /// </summary>
+        private void GridText_PreviewMouseLeftButtonDown(object sender, MouseButtonEventArgs e)
+        {
+            Grid grid = sender as Grid;
+            if (grid != null)
+            {
+                RichTextBox richTextBox = grid.Children.OfType<RichTextBox>().FirstOrDefault();
+                if (richTextBox != null)
+                {
+                    checkRichTextBoxName = richTextBox.Name;
+                }
+                if (e.ClickCount == 2 && grid.ContextMenu != null)
+                {
+                    grid.ContextMenu.PlacementTarget = grid;
+                    MenuItem property = grid.ContextMenu.Items.OfType<MenuItem>().First(m => m.Name == "cm_Property");
+                    cm_Property_Click(property, new RoutedEventArgs(MenuItem.ClickEvent, property));
+                }
+            }
+        }
+
+        /// <summary>
+        /// 文本属性窗口返回：按新位置和角度放置文本
+        /// </summary>
+        private void TextWindow_TransfEvent(TextModel textModel)
+        {
+            Grid printGrid = GetPrintGrid();
+            RichTextBox richTextBox = textModel == null || printGrid == null ? null : printGrid.FindName(textModel.ControlName) as RichTextBox;
+            if (richTextBox != null)
+            {
+                Global.isEdit = true;
+                // 文本在 ContentControl > Grid 或 DockPanel 中，外边距 5
+                FrameworkElement container = richTextBox.Parent is Grid ? (FrameworkElement)((Grid)richTextBox.Parent).Parent : (FrameworkElement)richTextBox.Parent;
+                double distanceH = textModel.Hlength - 5 - container.Margin.Left;
+                double distanceV = textModel.Vlength - 5 - container.Margin.Top;
+                container.Margin = new Thickness(textModel.Hlength - 5, textModel.Vlength - 5, container.Margin.Right, container.Margin.Bottom);
+                RotateTransform rotate = richTextBox.LayoutTransform as RotateTransform;
+                double preRotate = rotate != null ? rotate.Angle : 0;
+                richTextBox.LayoutTransform = new RotateTransform(textModel.Rotate);
+                CommandStack.AddUndo(richTextBox, CommandTypes.EditRtbProperty, distanceH, distanceV, preRotate, textModel.Rotate, false);
+            }
+        }
+        #endregion
+
+        #region 数据表
+        /// <summary>
+        /// 显示导入的数据表，选中第一行
+        /// </summary>
+        private void SetDataGridBinding(DataTable dt)
+        {
+            dataGrid1.ItemsSource = null;
+            dataGrid1.ItemsSource = dt.DefaultView;
+            Grid.SetRowSpan(LayoutRoot, 1);
+            grid_Table.Visibility = Visibility.Visible;
+            gs_2.Visibility = Visibility.Visible;
+            if (dt.Rows.Count > 0)
+            {
+                dataGrid1.SelectedIndex = 0;
+            }
+        }
+
+        /// <summary>
+        /// 选中数据行：绑定的控件显示该行对应列的值
+        /// </summary>
+        private void dataGrid1_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            int index = dataGrid1.SelectedIndex;
+            Grid printGrid = GetPrintGrid();
+            if (dtSource == null || index < 0 || index >= dtSource.Rows.Count || printGrid == null)
+            {
+                return;
+            }
+            dgSelectIndex = index;
+            SetRowBtnEnabled(index);
+            if (importDic != null)
+            {
+                foreach (KeyValuePair<string, string> bind in importDic.ToList())
+                {
+                    FrameworkElement element = printGrid.FindName(bind.Key) as FrameworkElement;
+                    if (element != null && dtSource.Columns.Contains(bind.Value))
+                    {
+                        UpdateControl(element, bind.Key, bind.Value, dtSource.Rows[index][bind.Value].ToString());
+                    }
+                }
+            }
+        }
+
+        private void btn_FirstRow_Click(object sender, RoutedEventArgs e)
+        {
+            dataGrid1.SelectedIndex = 0;
+        }
+
+        private void btn_PreRow_Click(object sender, RoutedEventArgs e)
+        {
+            dataGrid1.SelectedIndex = Math.Max(0, dataGrid1.SelectedIndex - 1);
+        }
+
+        private void btn_NextRow_Click(object sender, RoutedEventArgs e)
+        {
+            dataGrid1.SelectedIndex = Math.Min(dataGrid1.Items.Count - 1, dataGrid1.SelectedIndex + 1);
+        }
+
+        private void btn_LastRow_Click(object sender, RoutedEventArgs e)
+        {
+            dataGrid1.SelectedIndex = dataGrid1.Items.Count - 1;
+        }
+
+        /// <summary>
+        /// 绑定列的控件显示数据：文本框替换文字，条码、二维码按新内容重新生成
+        /// </summary>
+        private void UpdateControl(FrameworkElement element, string name, string colName, string data)
+        {
+            Global.isEdit = true;
+            if (element is RichTextBox)
+            {
+                isDataGrid = true;
+                UpdateTb((RichTextBox)element, data);
+            }
+            else if (element is Image && name.Contains("bar"))
+            {
+                Grid grid = element.Parent as Grid;
+                ContentControl cc = grid.Parent as ContentControl;
+                BarCodeModel barModel = cc.Tag as BarCodeModel ?? new BarCodeModel { DisplayText = true, textAlign = "1", StarCode = "", SelfGrowth = 1, SelfGrowthCount = 1 };
+                RotateTransform rotate = grid.LayoutTransform as RotateTransform;
+                SetImportBarCode(new BarCodeModel
+                {
+                    BarType = barModel.BarType,
+                    BarWidth = barModel.BarWidth,
+                    Content = data,
+                    colName = colName,
+                    IsAgain = true,
+                    PreImageName = name,
+                    Wlength = cc.ActualWidth,
+                    Elength = cc.ActualHeight,
+                    DisplayText = barModel.DisplayText,
+                    textAlign = barModel.textAlign,
+                    StarCode = barModel.StarCode,
+                    Rotate = rotate != null ? rotate.Angle : 0,
+                    SelfGrowth = barModel.SelfGrowth,
+                    SelfGrowthCount = barModel.SelfGrowthCount
+                });
+            }
+            else if (element is Image && name.Contains("qr"))
+            {
+                ContentControl cc = element.Parent as ContentControl;
+                RotateTransform rotate = element.LayoutTransform as RotateTransform;
+                string[] parts = name.Split('_');
+                SetQRCode(data, parts[1], parts[2], rotate != null ? rotate.Angle : 0, false, colName, true, name, 0, 0, cc.ActualWidth, cc.ActualHeight);
+            }
+        }
+        #endregion
+
+        #region 保存
+        /// <summary>
+        /// 写入标签文件：Encoded 的文本按 Base64 写入，打开时读取字节转 Base64 再 Decode
+        /// </summary>
+        private void SaveFile(string str, string path)
+        {
+            new StringAndBinaryHelper().Base64ToFile(str, path);
+        }
+
+        /// <summary>
+        /// 另存为：选择路径保存当前标签
+        /// </summary>
+        private void SaveAs()
+        {
+            UCTabItemWithClose utiwc = tabControl_1.SelectedItem as UCTabItemWithClose;
+            if (utiwc == null)
+            {
+                return;
+            }
+            Microsoft.Win32.SaveFileDialog dialog = new Microsoft.Win32.SaveFileDialog();
+            dialog.FileName = utiwc.Header.ToString();
+            dialog.DefaultExt = ".lbl";
+            dialog.Filter = "RenviRo File (.lbl)|*.lbl";
+            dialog.InitialDirectory = Environment.GetFolderPath(Environment.SpecialFolder.DesktopDirectory);
+            if (dialog.ShowDialog() == true)
+            {
+                try
+                {
+                    SaveFile(new StringAndBinaryHelper().Encoded(SetControlSaveJson()), dialog.FileName);
+                    utiwc.Tag = dialog.FileName;
+                    utiwc.Header = Path.GetFileNameWithoutExtension(dialog.FileName);
+                    Global.isEdit = false;
+                    MessageBox.Show("文件保存成功");
+                }
+                catch (Exception ex)
+                {
+                    ExceptionClass.WriteException(ExceptionClass.GetExceptionMsg(ex, "数据异常\r\n"));
+                }
+            }
+        }
+
+        /// <summary>
+        /// 删除打开、保存时生成的临时文件(程序目录下 temp)
+        /// </summary>
+        private void DeleteTempFile()
+        {
+            string tempPath = AppDomain.CurrentDomain.BaseDirectory + "temp";
+            if (Directory.Exists(tempPath))
+            {
+                foreach (string file in Directory.GetFiles(tempPath))
+                {
+                    File.Delete(file);
+                }
+            }
+        }
+
+        /// <summary>
+        /// 当前标签转为 json：纸张(毫米)与各元素(位置毫米，相对纸张)，与 ControlToJsonHelper.SetJsonToControl 读取的格式一致
+        /// </summary>
+        private string SetControlSaveJson()
+        {
+            Grid preview = GetPrintPreviewGrid();
+            Grid printGrid = GetPrintGrid();
+            DPI dpi = new DPI();
+            JArray content = new JArray();
+            foreach (FrameworkElement item in printGrid.Children.OfType<FrameworkElement>().Where(c => c is ContentControl || c is DockPanel || c is RichTextBox))
+            {
+                Point point = item.TranslatePoint(new Point(), preview);
+                JObject element;
+                if (item.Name.Contains("cc_table"))
+                {
+                    element = GetTableJson((ContentControl)item, point, dpi.GetPxToMm);
+                }
+                else
+                {
+                    if (item is ContentControl && item.Name.Contains("dp"))
+                    {
+                        // 文本按 SetWord 读取时减去的偏移保存
+                        point = new Point(point.X + 10, point.Y + 5);
+                    }
+                    string[] style = GetTextStyle(item);
+                    element = JObject.Parse(ControlToJsonHelper.GetControlToJson(item, Panel.GetZIndex(item), point, GetElementAngle(item), style[0], style[1], style[2], style[3]));
+                    JObject location = (JObject)element["location"];
+                    foreach (string key in new[] { "x", "y", "width", "height" })
+                    {
+                        location[key] = dpi.GetPxToMm((double)location[key]);
+                    }
+                }
+                content.Add(element);
+            }
+            string background = "";
+            if (!string.IsNullOrWhiteSpace(Global.backGridImagePath) && File.Exists(Global.backGridImagePath))
+            {
+                background = "data:image/png;base64," + Convert.ToBase64String(File.ReadAllBytes(Global.backGridImagePath));
+            }
+            double blank = dpi.GetPxToMm(dBlankPX);
+            double margin = dpi.GetPxToMm(PaperMargin);
+            JObject page = new JObject
+            {
+                ["timestamp"] = DateTime.Now.ToString("yyyyMMddHHmmss"),
+                ["screenshot"] = "",
+                ["screenshotUrl"] = "",
+                ["textInfo"] = new JObject
+                {
+                    ["textContent"] = "", ["fontSize"] = cb_FontSize.Text, ["fontId"] = "", ["fontName"] = cb_FontFamily.Text, ["fontUrl"] = "",
+                    ["fontAli"] = "Left", ["isBold"] = "false", ["isItalic"] = "false", ["isUnderLine"] = "false", ["fontSpacing"] = "0",
+                    ["lineSpacing"] = "1", ["autoWrap"] = "true", ["textControl"] = "", ["deleteLine"] = "false"
+                },
+                ["bgImage"] = new JObject { ["imageCoding"] = background, ["imgUrl"] = "" },
+                ["pageStyle"] = new JObject
+                {
+                    ["height"] = dpi.GetPxToMm(preview.ActualHeight),
+                    ["width"] = dpi.GetPxToMm(preview.ActualWidth),
+                    ["padding_top"] = isHorizontal ? margin : blank,
+                    ["padding_bottom"] = isHorizontal ? margin : blank,
+                    ["padding_left"] = isHorizontal ? blank : margin,
+                    ["padding_right"] = isHorizontal ? blank : margin,
+                    ["printDirection"] = Global.printerInfoModel.PrintDirection.ToString(),
+                    ["lableDirection"] = isHorizontal ? "horizontal" : "vertical",
+                    ["supportHeatSensitive"] = Global.printerInfoModel.supportHeatSensitive ? "true" : "false",
+                    ["paperType"] = Global.printerInfoModel.PaperSpacing.ToString()
+                },
+                ["content"] = content
+            };
+            return new JObject { ["data"] = page }.ToString(Newtonsoft.Json.Formatting.None);
+        }
+
+        /// <summary>
+        /// 文本的加粗、斜体、下划线、反白("true"/"false")；不是文本时都为 "false"
+        /// </summary>
+        private string[] GetTextStyle(FrameworkElement item)
+        {
+            RichTextBox richTextBox = item as RichTextBox;
+            if (item is DockPanel)
+            {
+                richTextBox = ((DockPanel)item).Children[0] as RichTextBox;
+            }
+            else if (item is ContentControl && item.Name.Contains("dp") && ((ContentControl)item).Content is Grid)
+            {
+                richTextBox = ((Grid)((ContentControl)item).Content).Children[0] as RichTextBox;
+            }
+            if (richTextBox == null)
+            {
+                return new[] { "false", "false", "false", "false" };
+            }
+            TextRange range = new TextRange(richTextBox.Document.ContentStart, richTextBox.Document.ContentEnd);
+            object weight = range.GetPropertyValue(TextElement.FontWeightProperty);
+            object style = range.GetPropertyValue(TextElement.FontStyleProperty);
+            return new[]
+            {
+                (weight != DependencyProperty.UnsetValue && (FontWeight)weight == FontWeights.Bold).ToString().ToLower(),
+                (style != DependencyProperty.UnsetValue && (FontStyle)style == FontStyles.Italic).ToString().ToLower(),
+                (range.GetPropertyValue(Inline.TextDecorationsProperty) == TextDecorations.Underline).ToString().ToLower(),
+                (richTextBox.Background.ToString() == Brushes.Black.ToString()).ToString().ToLower()
+            };
+        }
+
+        /// <summary>
+        /// 元素的旋转角度：取其内容(Grid、Image、文本框)的 LayoutTransform
+        /// </summary>
+        private double GetElementAngle(FrameworkElement item)
+        {
+            FrameworkElement inner = item;
+            if (item is ContentControl)
+            {
+                inner = ((ContentControl)item).Content as FrameworkElement;
+                if (inner is Grid && item.Name.Contains("dp"))
+                {
+                    inner = ((Grid)inner).Children[0] as FrameworkElement;
+                }
+            }
+            else if (item is DockPanel)
+            {
+                inner = ((DockPanel)item).Children[0] as FrameworkElement;
+            }
+            RotateTransform rotate = (inner != null ? inner.LayoutTransform : item.LayoutTransform) as RotateTransform;
+            return rotate != null ? rotate.Angle : 0;
+        }
+
+        /// <summary>
+        /// 表格转 json：行列数、线型和每个单元格(行、列、大小、合并、文字)；unit 把像素换算为保存的单位
+        /// </summary>
+        private JObject GetTableJson(ContentControl tableControl, Point point, Func<double, double> unit)
+        {
+            Grid tabMainGrid = ((Grid)tableControl.Content).Children.OfType<Grid>().First();
+            JArray cells = new JArray();
+            foreach (RichTextBox cell in tabMainGrid.Children.OfType<RichTextBox>())
+            {
+                int row = Grid.GetRow(cell);
+                int col = Grid.GetColumn(cell);
+                TextRange range = new TextRange(cell.Document.ContentStart, cell.Document.ContentEnd);
+                TextPropertyModel property = cell.Tag as TextPropertyModel;
+                string[] style = GetTextStyle(cell);
+                cells.Add(new JObject
+                {
+                    ["row"] = row / 2,
+                    ["col"] = col / 2,
+                    ["height"] = unit(tabMainGrid.RowDefinitions[row].ActualHeight),
+                    ["width"] = unit(tabMainGrid.ColumnDefinitions[col].ActualWidth),
+                    ["rowSpan"] = Grid.GetRowSpan(cell),
+                    ["colSpan"] = Grid.GetColumnSpan(cell),
+                    ["textInfo"] = new JObject
+                    {
+                        ["textContent"] = range.Text.TrimEnd('\r', '\n'),
+                        ["fontSize"] = property != null ? property.FontSize : "18",
+                        ["fontId"] = "", ["fontName"] = cell.FontFamily.ToString(), ["fontUrl"] = "",
+                        ["fontAli"] = cell.Document.TextAlignment.ToString(),
+                        ["isBold"] = style[0], ["isItalic"] = style[1], ["isUnderLine"] = style[2], ["isWhiteOnBlack"] = style[3],
+                        ["fontSpacing"] = "0", ["lineSpacing"] = "1", ["autoWrap"] = "true"
+                    }
+                });
+            }
+            RotateTransform rotate = tableControl.LayoutTransform as RotateTransform;
+            string lineStyle = tableControl.Tag != null ? tableControl.Tag.ToString() : "1";
+            return new JObject
+            {
+                ["location"] = new JObject
+                {
+                    ["x"] = unit(point.X), ["height"] = unit(tableControl.ActualHeight), ["centerY"] = 0, ["alpha"] = 1, ["width"] = unit(tableControl.ActualWidth),
+                    ["scale"] = 0, ["centerX"] = 0, ["rotate"] = rotate != null ? rotate.Angle : 0, ["y"] = unit(point.Y)
+                },
+                ["metaData"] = new JObject
+                {
+                    ["type"] = "table",
+                    ["rowCount"] = (tabMainGrid.RowDefinitions.Count + 1) / 2,
+                    ["colCount"] = (tabMainGrid.ColumnDefinitions.Count + 1) / 2,
+                    ["style"] = new JObject { ["wireStyle"] = lineStyle, ["wireThickness"] = "1", ["formFrameStyle"] = lineStyle, ["formFrameThickness"] = "1" },
+                    ["table"] = cells
+                },
+                ["index"] = Panel.GetZIndex(tableControl)
+            };
+        }
+
+        /// <summary>
+        /// 复制表格：表格 json(像素，相对打印面板)放入剪贴板，粘贴时重建
+        /// </summary>
+        private void GetTableCopy(UIElement obj)
+        {
+            ContentControl tableControl = obj as ContentControl;
+            Point point = new Point(tableControl.Margin.Left, tableControl.Margin.Top);
+            System.Windows.Forms.Clipboard.SetDataObject(GetTableJson(tableControl, point, px => px).ToString(), true, 5, 20);
+        }
+        #endregion
+
+        #region 打开：按 json 模型放置元素
+        /// <summary>
+        /// 按模型放置刚生成的元素(checkControlName)：粘贴时位置为像素，打开文件时位置相对纸张；并设置大小和角度(转其内容，表格转自身)
+        /// </summary>
+        private void SetElementPlace(JsonDemoModel model, bool isParse, bool rotateContainer)
+        {
+            Grid printGrid = GetPrintGrid();
+            ContentControl cc = printGrid.FindName(checkControlName) as ContentControl;
+            Thickness gridRec = ((FrameworkElement)printGrid.Parent).Margin;
+            double left = isParse ? model.Left + 5 * PasteNum : model.Left - gridRec.Left;
+            double top = isParse ? model.Top + 5 * PasteNum : model.Top - gridRec.Top;
+            cc.Width = model.Width;
+            cc.Height = model.Height;
+            cc.Margin = new Thickness(left, top, -(maxContrSize - left - model.Width), -(maxContrSize - top - model.Height));
+            (rotateContainer ? cc : (FrameworkElement)cc.Content).LayoutTransform = new RotateTransform(model.Rotate);
+        }
+
+        /// <summary>
+        /// 图片、图标、二维码
+        /// </summary>
+        private void SetAllImage(JsonDemoModel model, bool isParse, double pageMargins)
+        {
+            if (model.Type.Equals("QRCode"))
+            {
+                SetQRCode(model.QrcodeInfo, model.QCodeType ?? "0", model.CheckType ?? "0", model.Rotate, true, "", false, "", 0, 0, model.Width, model.Height);
+            }
+            else
+            {
+                // 图片先写入临时文件(DeleteTempFile 删除)，再按插入图片生成
+                string coding = !string.IsNullOrEmpty(model.OriginImg) ? model.OriginImg : model.ImgCoding;
+                string tempPath = AppDomain.CurrentDomain.BaseDirectory + "temp";
+                Directory.CreateDirectory(tempPath);
+                string file = Path.Combine(tempPath, "img" + DateTime.Now.ToString("yyyyMMddHHmmssffff") + ".png");
+                File.WriteAllBytes(file, Convert.FromBase64String(coding.Substring(coding.IndexOf(",") + 1)));
+                SetInsertImage(file, model.Type.Equals("facial") ? "icon" : "insert");
+            }
+            SetElementPlace(model, isParse, false);
+        }
+
+        /// <summary>
+        /// 条形码
+        /// </summary>
+        private void SetNewBarCode(JsonDemoModel model, bool isParse, double pageMargins)
+        {
+            GetBarCode(new BarCodeModel
+            {
+                BarType = Convert.ToInt32(model.QCodeType),
+                BarWidth = Convert.ToInt32(model.BarSize),
+                Content = model.QrcodeInfo,
+                isColName = true,
+                DisplayText = !"false".Equals(model.IsShowCharacter, StringComparison.OrdinalIgnoreCase),
+                textAlign = string.IsNullOrEmpty(model.QCodeTextAlign) ? "1" : model.QCodeTextAlign,
+                StarCode = model.BarCodeStarOrEndCode ?? "",
+                Rotate = model.Rotate,
+                SelfGrowth = 1,
+                SelfGrowthCount = 1
+            });
+            SetElementPlace(model, isParse, false);
+        }
+
+        /// <summary>
+        /// 直线
+        /// </summary>
+        private void SetLine(JsonDemoModel model, bool isParse, double pageMargins)
+        {
+            LineWindow_TransfEvent(new LineModel { LineType = model.LineStyle ?? "0", DotLineInterval = Convert.ToInt32(model.DotLineInterval ?? "0") });
+            SetElementPlace(model, isParse, false);
+        }
+
+        /// <summary>
+        /// 形状
+        /// </summary>
+        private void SetShape(JsonDemoModel model, bool isParse, double pageMargins)
+        {
+            ShapeWindow_TransfEvent(new ShapeModel { ShapeType = model.ShapeType ?? "0", IsFill = "true".Equals(model.IsFull, StringComparison.OrdinalIgnoreCase), LineWidth = Convert.ToDouble(model.LineWidth ?? "0") });
+            SetElementPlace(model, isParse, false);
+        }
+
+        /// <summary>
+        /// 表格：按行列数生成，再填入单元格的大小、合并和文字
+        /// </summary>
+        private void SetTableByJson(JsonDemoModel model, List<JsonTableModel> jtList, bool isParse, int pasteNum)
+        {
+            SetTable(new InsertTableModel { Rows = Math.Max(1, model.RowCount), Col = Math.Max(1, model.ColCount), LineStyle = Convert.ToInt32(model.WireStyle ?? "1") });
+            SetElementPlace(model, isParse, true);
+            ContentControl tableControl = GetPrintGrid().FindName(checkControlName) as ContentControl;
+            Grid tabMainGrid = ((Grid)tableControl.Content).Children.OfType<Grid>().First();
+            foreach (JsonTableModel cellModel in jtList.Where(c => c.TableId == model.TableId || string.IsNullOrEmpty(model.TableId)))
+            {
+                RichTextBox cell = tabMainGrid.FindName("a_" + cellModel.Row * 2 + "_" + cellModel.Col * 2 + "_" + tabMainGrid.Name) as RichTextBox;
+                if (cell == null)
+                {
+                    continue;
+                }
+                tabMainGrid.RowDefinitions[cellModel.Row * 2].Height = new GridLength(cellModel.Height, GridUnitType.Star);
+                tabMainGrid.ColumnDefinitions[cellModel.Col * 2].Width = new GridLength(cellModel.Width, GridUnitType.Star);
+                Grid.SetRowSpan(cell, Math.Max(1, cellModel.RowSpan));
+                Grid.SetColumnSpan(cell, Math.Max(1, cellModel.ColSpan));
+                if (cellModel.FontSize > 0)
+                {
+                    cell.Tag = new TextPropertyModel { FontSize = cellModel.FontSize.ToString() };
+                    cell.FontSize = cellModel.FontSize * FontSizeScale;
+                }
+                if (!string.IsNullOrEmpty(cellModel.FontName))
+                {
+                    cell.FontFamily = new FontFamily(cellModel.FontName);
+                }
+                cell.Document = new FlowDocument(new Paragraph(new Run(cellModel.TextContent ?? ""))) { LineHeight = 1, PagePadding = new Thickness(0) };
+                cell.Document.MouseLeftButtonDown += TabDocument_MouseLeftButtonDown;
+                TextAlignment alignment;
+                if (Enum.TryParse(cellModel.FontAlign, out alignment))
+                {
+                    cell.Document.TextAlignment = alignment;
+                }
+                cell.FontWeight = cellModel.IsBold == "true" ? FontWeights.Bold : FontWeights.Normal;
+                cell.FontStyle = cellModel.IsItalic == "true" ? FontStyles.Italic : FontStyles.Normal;
+                if (cellModel.IsUnderLine == "true")
+                {
+                    new TextRange(cell.Document.ContentStart, cell.Document.ContentEnd).ApplyPropertyValue(Inline.TextDecorationsProperty, TextDecorations.Underline);
+                }
+                if (cellModel.IsWhiteOnBlack == "true")
+                {
+                    cell.Background = Brushes.Black;
+                    cell.Foreground = Brushes.White;
+                }
+            }
+        }
+        #endregion
+    }
+}
