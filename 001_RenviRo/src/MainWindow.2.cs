@@ -976,10 +976,10 @@ namespace RenviRo
                             MessageBox.Show("非支持格式或格式不正确！");
                             return;
                         }
-                        // The name is built from the type and the time to the second, with the
+                        // The name is built from the type and the time to a ten-thousandth of a second, with the
                         // control name prefixed "cc_" and the picture keeping the bare form. Both
                         // are registered below.
-                        string padName = nameType + "_" + DateTime.Now.ToString("yyyyMMddHHmmss");
+                        string padName = nameType + "_" + DateTime.Now.ToString("yyyyMMddHHmmssffff");
                         string name = "cc_" + padName;
 
                         ContentControl control = new ContentControl()

@@ -140,7 +140,7 @@ namespace RenviRo {
                 GetClearSelect(printGrid);
                 oldRows = 0;
                 oldCol = 0;
-                string controlName = "cc_table" + DateTime.Now.ToString("yyyyMMddHHmmss");
+                string controlName = "cc_table" + DateTime.Now.ToString("yyyyMMddHHmmssffff");
                 ContentControl tableControl = new ContentControl {
                     Width = printGrid.ActualWidth + 4d,
                     Height = printGrid.ActualHeight + 4d,
@@ -162,7 +162,7 @@ namespace RenviRo {
                 tableControl.Style = (Style)this.FindResource("DesignerItemStyle");
                 tableControl.PreviewMouseLeftButtonDown += new MouseButtonEventHandler(ContentControl_PreviewMouseLeftButtonDown);
                 tableControl.Tag = insertTableModel.LineStyle;
-                string suffix = DateTime.Now.ToString("yyyyMMddHHmmss");
+                string suffix = DateTime.Now.ToString("yyyyMMddHHmmssffff");
                 Grid gridBorder = new Grid {
                     Name = "gridBorder" + suffix,
                     Margin = new Thickness(0d),

@@ -1,0 +1,212 @@
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Media;
+
+namespace RenviRo
+{
+    /// <summary>
+    /// MainWindow.xaml 的交互逻辑：撤销与重做
+    /// </summary>
+    public partial class MainWindow : Window
+    {
+        /// <summary>
+        /// 撤销：还原最新的撤销记录，其反向记录进入重做栈
+        /// </summary>
+        private void btn_Undo_Click(object sender, RoutedEventArgs e)
+        {
+            if (CommandStack.UndoStack.Count == 0)
+            {
+                return;
+            }
+            CommandInfo commandInfo = (CommandInfo)CommandStack.UndoStack.Pop();
+            int count = CommandStack.UndoStack.Count;
+            RestoreCommand(commandInfo);
+            // 还原方法把反向记录压入撤销栈，撤销时把它移到重做栈
+            while (CommandStack.UndoStack.Count > count)
+            {
+                CommandInfo reverse = (CommandInfo)CommandStack.UndoStack.Pop();
+                if (reverse.gridTable != null)
+                {
+                    CommandStack.AddRedoTable(reverse.Felement, reverse.gridTable, reverse.CommandType, reverse.Object);
+                }
+                else if (reverse.CommandType == CommandTypes.AddSerialize)
+                {
+                    CommandStack.AddSerializeRedo(reverse.Felement, reverse.CommandType, reverse.oldDt, reverse.newDt, reverse.Object);
+                }
+                else
+                {
+                    CommandStack.AddRedo(reverse.Felement, reverse.CommandType, reverse.Object);
+                }
+            }
+        }
+
+        /// <summary>
+        /// 重做：还原最新的重做记录，其反向记录回到撤销栈
+        /// </summary>
+        private void btn_Redo_Click(object sender, RoutedEventArgs e)
+        {
+            if (CommandStack.RedoStack.Count > 0)
+            {
+                RestoreCommand((CommandInfo)CommandStack.RedoStack.Pop());
+            }
+        }
+
+        /// <summary>
+        /// 按命令类型还原一条记录；还原期间的文本变化不再记录
+        /// </summary>
+        private void RestoreCommand(CommandInfo commandInfo)
+        {
+            isUndo = true;
+            try
+            {
+                FrameworkElement element = commandInfo.Felement;
+                switch (commandInfo.CommandType)
+                {
+                    case CommandTypes.Add: RedoAdd(element); break;
+                    case CommandTypes.Delete: RedoDelete(element); break;
+                    case CommandTypes.Move: RedoMove(element, commandInfo); break;
+                    case CommandTypes.Rotate: RedoRotate(element, commandInfo); break;
+                    case CommandTypes.EditImageProperty: RedoEditImageProperty(element, commandInfo); break;
+                    case CommandTypes.EditRtbProperty: RedoEditRtbProperty(element, commandInfo); break;
+                    case CommandTypes.RichTextBoxEdit: RedoRichTextBoxEdit(element, commandInfo); break;
+                    case CommandTypes.EditTableProperty: RedoEditTableProperty(element, commandInfo.gridTable, commandInfo); break;
+                    case CommandTypes.EditBarCodeProperty: RedoEditBarCodeProperty(element, commandInfo); break;
+                    case CommandTypes.TextFontFamily: RedoTextFontFamilyProperty(element, commandInfo); break;
+                    case CommandTypes.TextFontSize: RedoTextFontSizeProperty(element, commandInfo); break;
+                    case CommandTypes.AddSerialize: RedoAddSerialize(element, commandInfo); break;
+                    case CommandTypes.TextAntiWhiteProperty: RedoTextAntiWhiteProperty(element, commandInfo); break;
+                    case CommandTypes.ControlAlign: RedoControlAlign(element, commandInfo); break;
+                    case CommandTypes.FontWeight: RedoFontWeight(element, commandInfo); break;
+                    case CommandTypes.FontItalic: RedoFontItalic(element, commandInfo); break;
+                    case CommandTypes.FontUnderline: RedoFontUnderline(element, commandInfo); break;
+                }
+                Global.isEdit = true;
+            }
+            finally
+            {
+                isUndo = false;
+            }
+        }
+
+        /// <summary>
+        /// 撤销添加：元素离开标签，记为删除
+        /// </summary>
+        private void RedoAdd(FrameworkElement element)
+        {
+            Panel panel = element.Parent as Panel;
+            if (panel != null)
+            {
+                GetClearSelect(GetPrintGrid());
+                panel.Children.Remove(element);
+                CommandStack.AddUndo(element, CommandTypes.Delete);
+            }
+        }
+
+        /// <summary>
+        /// 撤销删除：元素回到标签(名称重新注册)，记为添加
+        /// </summary>
+        private void RedoDelete(FrameworkElement element)
+        {
+            Grid printGrid = GetPrintGrid();
+            if (printGrid != null && element != null && element.Parent == null)
+            {
+                printGrid.Children.Add(element);
+                if (printGrid.FindName(element.Name) == null)
+                {
+                    printGrid.RegisterName(element.Name, element);
+                }
+                CommandStack.AddUndo(element, CommandTypes.Add);
+            }
+        }
+
+        /// <summary>
+        /// 撤销移动：记录的是移动量(横、纵)
+        /// </summary>
+        private void RedoMove(FrameworkElement element, CommandInfo commandInfo)
+        {
+            double moveX = double.Parse(commandInfo.Object[0].ToString());
+            double moveY = double.Parse(commandInfo.Object[1].ToString());
+            element.Margin = new Thickness(element.Margin.Left - moveX, element.Margin.Top - moveY, element.Margin.Right, element.Margin.Bottom);
+            CommandStack.AddUndo(element, CommandTypes.Move, -moveX, -moveY);
+        }
+
+        /// <summary>
+        /// 撤销旋转：记录的是旋转前、后角度；横竖互换时外层容器宽高互换
+        /// </summary>
+        private void RedoRotate(FrameworkElement element, CommandInfo commandInfo)
+        {
+            double oldAngle = double.Parse(commandInfo.Object[0].ToString());
+            double newAngle = double.Parse(commandInfo.Object[1].ToString());
+            element.LayoutTransform = new RotateTransform(oldAngle);
+            ContentControl container = element.Parent as ContentControl;
+            if (container != null && ((int)oldAngle % 180 == 90) != ((int)newAngle % 180 == 90))
+            {
+                double width = container.ActualWidth;
+                container.Width = container.ActualHeight;
+                container.Height = width;
+            }
+            CommandStack.AddUndo(element, CommandTypes.Rotate, newAngle, oldAngle);
+        }
+
+        /// <summary>
+        /// 撤销图片、二维码、图标、直线、形状的属性：记录的是外层容器的位置、大小变化量和旋转前、后角度
+        /// </summary>
+        private void RedoEditImageProperty(FrameworkElement element, CommandInfo commandInfo)
+        {
+            double[] values = new double[6];
+            for (int i = 0; i < 6; i++)
+            {
+                values[i] = double.Parse(commandInfo.Object[i].ToString());
+            }
+            ContentControl container = element.Parent as ContentControl;
+            if (container != null)
+            {
+                container.Margin = new Thickness(container.Margin.Left - values[0], container.Margin.Top - values[1], container.Margin.Right, container.Margin.Bottom);
+                container.Width = container.Width - values[2];
+                container.Height = container.Height - values[3];
+            }
+            element.LayoutTransform = new RotateTransform(values[4]);
+            CommandStack.AddUndo(element, CommandTypes.EditImageProperty, -values[0], -values[1], -values[2], -values[3], values[5], values[4]);
+        }
+
+        /// <summary>
+        /// 撤销文本位置和角度：记录的是容器位置变化量、旋转前、后角度和文字是否改变
+        /// </summary>
+        private void RedoEditRtbProperty(FrameworkElement element, CommandInfo commandInfo)
+        {
+            double distanceH = double.Parse(commandInfo.Object[0].ToString());
+            double distanceV = double.Parse(commandInfo.Object[1].ToString());
+            double preRotate = double.Parse(commandInfo.Object[2].ToString());
+            double newRotate = double.Parse(commandInfo.Object[3].ToString());
+            FrameworkElement container = element.Parent is Grid ? ((Grid)element.Parent).Parent as FrameworkElement : element.Parent as FrameworkElement;
+            if (container != null)
+            {
+                container.Margin = new Thickness(container.Margin.Left - distanceH, container.Margin.Top - distanceV, container.Margin.Right, container.Margin.Bottom);
+            }
+            element.LayoutTransform = new RotateTransform(preRotate);
+            CommandStack.AddUndo(element, CommandTypes.EditRtbProperty, -distanceH, -distanceV, newRotate, preRotate, commandInfo.Object[4]);
+        }
+
+        /// <summary>
+        /// 撤销文字编辑：记录只有文本框，由文本框自身的撤销栈还原；反向记录标为 "redo"，再还原时重做
+        /// </summary>
+        private void RedoRichTextBoxEdit(FrameworkElement element, CommandInfo commandInfo)
+        {
+            RichTextBox richTextBox = element as RichTextBox;
+            if (richTextBox != null)
+            {
+                bool isRedo = commandInfo.Object != null && commandInfo.Object.Length > 0 && "redo".Equals(commandInfo.Object[0]);
+                if (isRedo)
+                {
+                    richTextBox.Redo();
+                    CommandStack.AddUndo(richTextBox, CommandTypes.RichTextBoxEdit);
+                }
+                else
+                {
+                    richTextBox.Undo();
+                    CommandStack.AddUndo(richTextBox, CommandTypes.RichTextBoxEdit, "redo");
+                }
+            }
+        }
+    }
+}
