@@ -231,7 +231,7 @@ namespace RenviRo.ChildWindow
             }
 
             byte[] data = System.Text.Encoding.UTF8.GetBytes(demoJson);
-            string url = "https://api.labelstore.example//material/v1/uploadTemplate";
+            string url = Properties.Settings.Default.UploadUrl;
             System.GC.Collect();
             HttpWebRequest request = (HttpWebRequest)WebRequest.Create(url);
             // The timeout is 50000 ms, that is 50 seconds. It applies to both GetRequestStream and

@@ -19,10 +19,9 @@ namespace RenviRo.Tools
     public class ObmetiaBackstageSelectHelper
     {
         /// <summary>
-        /// Base address for every request in this class except GetAllTemplateSubGroup, which
-        /// repeats the host inline. Changing the host here does not change that method.
+        /// Base address for every request in this class, from the ServiceUrl setting.
         /// </summary>
-        String netUrl= "https://api.labelcloud.example";
+        String netUrl= Properties.Settings.Default.ServiceUrl;
         /// <summary>
         /// Returns the printer products. The result is empty when the status check fails or "data"
         /// is empty. If parsing throws partway through, the exception is logged and the products
@@ -189,8 +188,8 @@ namespace RenviRo.Tools
         public List<TorveRex.LableTemplateModel> GetAllTemplateSubGroup()
         {
             // Unlike GetWebLable, this request carries no "sn" filter, so it asks for every group
-            // on the service. The host is written inline instead of using netUrl.
-            String htmlStr = HttpPostRequestHelper.ExecuteGet("https://api.labelcloud.example//material/v1/queryAllTemplateSubGroup");
+            // on the service.
+            String htmlStr = HttpPostRequestHelper.ExecuteGet(netUrl + "//material/v1/queryAllTemplateSubGroup");
             List<TorveRex.LableTemplateModel> labelModelList = new List<TorveRex.LableTemplateModel>();
             try
             {
