@@ -188,6 +188,50 @@ namespace RenviRo
             }
         }
 
+        /// <summary>
+        /// 导入数据：CSV(首行为列名)或 Excel(每个工作表一张表，多于一张时可切换)，显示在数据表中供绑定和批量打印
+        /// </summary>
+        private void btn_Import_Click(object sender, RoutedEventArgs e)
+        {
+            Microsoft.Win32.OpenFileDialog dialog = new Microsoft.Win32.OpenFileDialog();
+            dialog.Filter = "数据文件(*.xlsx;*.xls;*.csv)|*.xlsx;*.xls;*.csv";
+            if (GetPrintGrid() == null || dialog.ShowDialog() != true)
+            {
+                return;
+            }
+            SetImportLayout();
+            List<string> sheets = null;
+            if (dialog.FileName.EndsWith(".csv", StringComparison.OrdinalIgnoreCase))
+            {
+                dtSource = ReadFileHelper.OpenCSV(dialog.FileName, true);
+            }
+            else
+            {
+                sheets = ReadFileHelper.ExcelToDataSet(dialog.FileName, out dsSource);
+                dtSource = dsSource.Tables.Count > 0 ? dsSource.Tables[0] : null;
+            }
+            Visibility sheetVisibility = sheets != null ? Visibility.Visible : Visibility.Collapsed;
+            txt_CheckTab.Visibility = sheetVisibility;
+            cb_CheckSheet.Visibility = sheetVisibility;
+            cb_CheckSheet.ItemsSource = sheets;
+            if (dtSource != null && dtSource.Columns.Count > 0)
+            {
+                SetDataGridBinding(dtSource);
+            }
+        }
+
+        /// <summary>
+        /// 切换导入的 Excel 工作表
+        /// </summary>
+        private void cb_CheckSheet_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            if (dsSource != null && cb_CheckSheet.SelectedIndex >= 0 && cb_CheckSheet.SelectedIndex < dsSource.Tables.Count)
+            {
+                dtSource = dsSource.Tables[cb_CheckSheet.SelectedIndex];
+                SetDataGridBinding(dtSource);
+            }
+        }
+
         private void btn_FirstRow_Click(object sender, RoutedEventArgs e)
         {
             dataGrid1.SelectedIndex = 0;
