@@ -64,6 +64,29 @@ namespace RenviRo
         }
         #endregion
 
+        #region 版本更新
+        /// <summary>
+        /// 主窗口显示后检查新版本：有更新时询问，确定后启动更新程序(Update.exe 下载地址 是否强制 新版本号)并退出
+        /// </summary>
+        private void Window_ContentRendered(object sender, EventArgs e)
+        {
+            AppInfoModel appInfo = new ObmetiaBackstageSelectHelper().GetAppInfo();
+            if (appInfo != null && appInfo.IsUpdate)
+            {
+                UpdateWindow updateWindow = new UpdateWindow(appInfo) { Owner = this, ShowInTaskbar = false };
+                updateWindow.TransfEvent += isUpdate =>
+                {
+                    if (isUpdate)
+                    {
+                        System.Diagnostics.Process.Start(AppDomain.CurrentDomain.BaseDirectory + "Update.exe", string.Format("\"{0}\" {1} {2}", appInfo.Url, appInfo.IsForce, appInfo.NewVersion));
+                        Application.Current.Shutdown();
+                    }
+                };
+                updateWindow.ShowDialog();
+            }
+        }
+        #endregion
+
         #region 文本框
         /// <summary>
         /// 点击文本框：记为当前文本框，DockPanel 中的文本框同时选中其面板
