@@ -5,11 +5,13 @@ the template upload of ChildWindow/uploadwindow). The real service can't be had 
 It serves, on 127.0.0.1, the paths and JSON shapes the designer reads ({"status": "2000", "data": ...};
 any other status is a failure), from the data files in data/, and it stores what is uploaded
 (images, templates, device reports) in the store folder, so that an uploaded template is then
-listed in its group and found by the search.
+listed in its group and found by the search. It answers the app and firmware checks from the versions
+sent, and serves the update package (a zip of data/update) at an address on the updater's host
+vendor-downloads.example, which the hosts file maps to 127.0.0.1.
 
     python3 stubs/LabelCloud/server.py [--port 8080] [--store DIR]
 
-Point the designer at it in RenviRo.exe.config: ServiceUrl http://127.0.0.1:8080 and UploadUrl
+Point the designer at it in 标签大师.exe.config: ServiceUrl http://127.0.0.1:8080 and UploadUrl
 http://127.0.0.1:8080//material/v1/uploadTemplate.
 """
 import argparse
@@ -21,6 +23,9 @@ import re
 import threading
 import time
 import urllib.parse
+import zipfile
+import hashlib
+import io
 from http.server import BaseHTTPRequestHandler, ThreadingHTTPServer
 
 HERE = os.path.dirname(os.path.abspath(__file__))
@@ -30,6 +35,23 @@ DATA = os.path.join(HERE, "data")
 def load(name):
     with open(os.path.join(DATA, name), encoding="utf-8") as f:
         return json.load(f)
+
+
+def version(text):
+    """"v1.0.0.2", "1.2.10" -> (1, 0, 0, 2), (1, 2, 10): versions compare number by number."""
+    return tuple(int(n) for n in re.findall(r"\d+", text or ""))
+
+
+def update_package():
+    """The update package: data/update zipped, its files at the program folder's paths."""
+    buffer = io.BytesIO()
+    folder = os.path.join(DATA, "update")
+    with zipfile.ZipFile(buffer, "w", zipfile.ZIP_DEFLATED) as package:
+        for root, _, names in os.walk(folder):
+            for name in sorted(names):
+                path = os.path.join(root, name)
+                package.write(path, os.path.relpath(path, folder))
+    return buffer.getvalue()
 
 
 class Store:
@@ -48,21 +70,21 @@ class Store:
         with open(self.index, encoding="utf-8") as f:
             return json.load(f)
 
-    def add_template(self, group, products, name, content):
+    def add_template(self, group, product_numbers, name, content):
         with self.lock:
             templates = self.templates()
             template_id = "u%d" % (int(time.time() * 1000))
             with open(os.path.join(self.folder, "templates", template_id + ".json"), "wb") as f:
                 f.write(content)
             templates.append({"templateId": template_id, "templateName": name, "materialGroupId": group,
-                              "products": [p for p in products.split(",") if p], "materialStatus": "1",
+                              "products": product_numbers, "materialStatus": "1",
                               "thumbUrl": "", "file": "store/" + template_id + ".json"})
             with open(self.index, "w", encoding="utf-8") as f:
                 json.dump(templates, f, ensure_ascii=False)
             return template_id
 
     def add_image(self, name, content):
-        safe = "%d_%s" % (int(time.time() * 1000), re.sub(r"[^\w.\-]", "_", name))
+        safe = "%d_%s" % (int(time.time() * 1000), re.sub(r"[\\/:*?\"<>|]", "_", name))
         with open(os.path.join(self.folder, "images", safe), "wb") as f:
             f.write(content)
         return safe
@@ -91,7 +113,8 @@ class Handler(BaseHTTPRequestHandler):
 
     def route(self):
         url = urllib.parse.urlsplit(self.path)
-        return re.sub("/+", "/", url.path), {k: v[0] for k, v in urllib.parse.parse_qs(url.query).items()}
+        return (re.sub("/+", "/", urllib.parse.unquote(url.path)),
+                {k: v[0] for k, v in urllib.parse.parse_qs(url.query).items()})
 
     def all_templates(self):
         templates = load("templates.json")
@@ -128,11 +151,14 @@ class Handler(BaseHTTPRequestHandler):
         if path == "/product/v1/queryProductList":
             return self.reply("2000", load("products.json"))
         if path == "/material/v1/queryAllTemplateSubGroup":
-            return self.reply("2000", [g for g in load("templateGroups.json") if not sn or sn in g["products"]])
+            return self.reply("2000", [{k: v for k, v in g.items() if k != "products"}
+                                       for g in load("templateGroups.json") if not sn or sn in g["products"]])
         if path == "/material/v1/queryTemplateByGroupId":
-            found = [self.template_view(t) for t in self.all_templates()
-                     if t["materialGroupId"] == query.get("materialGroupId") and (not sn or not t["products"] or sn in t["products"])]
-            return self.reply("2000", found) if found else self.reply("5018")
+            group = query.get("materialGroupId")
+            if not any(g["templateGroupId"] == group for g in load("templateGroups.json")):
+                return self.reply("5018")
+            return self.reply("2000", [self.template_view(t) for t in self.all_templates()
+                                       if t["materialGroupId"] == group and (not sn or not t["products"] or sn in t["products"])])
         if path == "/material/v1/queryAllFacialGroup":
             return self.reply("2000", load("facialGroups.json"))
         if path == "/material/v1/queryFacialByGroupId":
@@ -141,10 +167,18 @@ class Handler(BaseHTTPRequestHandler):
                 return self.reply("5018")
             return self.reply("2000", [dict(i, facialUrl=self.base() + "/files/" + i["facialUrl"]) for i in icons])
         if path == "/user/v1/appInfo":
-            return self.reply("2000", load("appInfo.json"))
+            app, package = load("appInfo.json"), update_package()
+            app["isUpdate"] = str(version(self.headers.get("versionCode")) < version(app["newVersion"])).lower()
+            app["url"] = "http://vendor-downloads.example:%d/files/update/update_%s.zip" % (
+                self.server.server_address[1], app["newVersion"])
+            app["newMd5"], app["targetSize"] = hashlib.md5(package).hexdigest(), str(len(package))
+            return self.reply("2000", app)
         if path == "/product/v1/firmwareInfo":
-            firmware = load("firmware.json").get(sn)
-            return self.reply("2000", firmware) if firmware else self.reply("5018")
+            firmware = load("firmware.json").get(sn[:4])
+            if not firmware:
+                return self.reply("5018")
+            firmware["isUpdate"] = str(version(query.get("firmwareVersion")) < version(firmware["newVersion"])).lower()
+            return self.reply("2000", firmware)
         if path == "/product/v1/queryProductGuideVideo":
             return self.reply("2000", load("videos.json").get(query.get("productNum", ""), []))
         self.reply("5007", code=404)
@@ -153,28 +187,36 @@ class Handler(BaseHTTPRequestHandler):
         path, _ = self.route()
         fields, files = self.form()
         if path == "/endPoint/v1/connecting":
+            if not fields.get("mac") or not fields.get("sn"):
+                return self.reply("5000")
             self.store.add_report(fields)
             return self.reply("2000")
         if path == "/material/v1/uploadImg":
             if "file" not in files:
                 return self.reply("5001")
             name, content = files["file"]
-            return self.reply("2000", self.base() + "/files/images/" + self.store.add_image(name, content))
+            return self.reply("2000", self.base() + "/files/images/" + urllib.parse.quote(self.store.add_image(name, content)))
         if path == "/material/v1/uploadTemplate":
             if "content" not in files or not fields.get("templateName"):
                 return self.reply("5000")
             if any(t["templateName"] == fields["templateName"] for t in self.all_templates()):
                 return self.reply("5031")
-            return self.reply("2000", self.store.add_template(fields.get("materialGroupId", ""), fields.get("productIdStr", ""),
+            ids = fields.get("productIdStr", "").split(",")
+            numbers = [p["productNum"] for p in load("products.json") if p["productId"] in ids]
+            return self.reply("2000", self.store.add_template(fields.get("materialGroupId", ""), numbers,
                                                              fields["templateName"], files["content"][1]))
         if path == "/material/v1/pcSearch":
             keyword, sn = fields.get("keyword", ""), fields.get("sn", "")
             found = [self.template_view(t) for t in self.all_templates()
                      if keyword in t["templateName"] and (not sn or not t["products"] or sn in t["products"])]
-            return self.reply("2000", found)
+            size = int(fields.get("pageSize") or len(found) or 1)
+            start = (int(fields.get("pageNum") or 1) - 1) * size
+            return self.reply("2000", found[start:start + size])
         self.reply("5007", code=404)
 
     def send_file(self, name):
+        if name.startswith("update/"):
+            return self.send_body(update_package())
         if name.startswith("store/"):
             path = os.path.join(self.store.folder, "templates", name[len("store/"):])
         elif name.startswith("images/"):
@@ -185,7 +227,9 @@ class Handler(BaseHTTPRequestHandler):
         if ".." in name or not os.path.isfile(path):
             return self.reply("5018", code=404)
         with open(path, "rb") as f:
-            body = f.read()
+            return self.send_body(f.read())
+
+    def send_body(self, body):
         self.send_response(200)
         self.send_header("Content-Length", str(len(body)))
         self.end_headers()

@@ -326,6 +326,7 @@ namespace RenviRo.ChildWindow
                         TextTrimming=TextTrimming.CharacterEllipsis,
                         ToolTip=item.videoName
                     };
+                    sp_demo.Children.Add(txt_VideoName);
                 }
             }
             else 

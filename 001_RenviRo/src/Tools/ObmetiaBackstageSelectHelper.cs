@@ -513,6 +513,7 @@ namespace RenviRo.Tools
             // PrepareFormData must run after every field has been added and before GetFormData is
             // read. Fields added after this call are not part of the body.
             multiPartFormData.PrepareFormData();
+            request.ContentType = "multipart/form-data; boundary=" + multiPartFormData.Boundary;
 
             request.Method = "POST";
             try
