@@ -25,20 +25,20 @@ namespace Tests
         }
 
         [Theory]
-        [InlineData(false, 0)]
-        [InlineData(true, 3)]
-        public void DriverPrintHasAPagePerCopyMirroredWhenAsked(bool mirror, int blackX)
+        [InlineData(true, 0, 1, 4, 1, 3, 0)]
+        [InlineData(false, 2, 3, 1, 4, 0, 3)]
+        public void DriverPrintHasOnePageWhenAutoPageElsePerCopyTurnedByPrintDirection(bool autoPage, int direction, int count, int width, int height, int blackX, int blackY)
         {
             Bitmap label = new Bitmap(4, 1);
-            label.SetPixel(0, 0, Color.Black);
+            label.SetPixel(3, 0, Color.Black);
 
-            List<Bitmap> pages = DriverPrinterHelper.GetPages(label, new PrinterModel { CopyNumber = 2, isMirrir = mirror });
+            List<Bitmap> pages = DriverPrinterHelper.GetPages(label, new PrinterModel { CopyNumber = 3, AutoPage = autoPage }, direction);
 
-            Assert.Equal(2, pages.Count);
+            Assert.Equal(count, pages.Count);
             foreach (Bitmap page in pages)
             {
-                for (int x = 0; x < 4; x++)
-                    Assert.Equal(x == blackX ? Color.Black.ToArgb() : 0, page.GetPixel(x, 0).ToArgb());
+                Assert.Equal(new Size(width, height), page.Size);
+                Assert.Equal(Color.Black.ToArgb(), page.GetPixel(blackX, blackY).ToArgb());
             }
         }
     }

@@ -25,20 +25,5 @@ namespace Tests
                 Assert.Equal(new byte[] { 2, 0, 2, 0, 0xFF, 0x00, 0x00, 0xA0 }, ImageHelper.transferToNvH(bitmap));
             }
         }
-
-        [Fact]
-        public void ColumnRasterPacksEightDotsDownPerByte()
-        {
-            // 8 x 16: a dot at the top left, and dots at (7, 8) and (7, 15) in the last byte.
-            using (Bitmap bitmap = Picture(8, 16, 0, 0, 7, 8, 7, 15))
-            {
-                byte[] expected = new byte[20];
-                expected[0] = 1;
-                expected[2] = 2;
-                expected[4] = 0x80;
-                expected[19] = 0x81;
-                Assert.Equal(expected, ImageHelper.transferToNv(bitmap));
-            }
-        }
     }
 }

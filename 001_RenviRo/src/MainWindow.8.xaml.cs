@@ -364,7 +364,7 @@ namespace RenviRo
 				else
 				{
 					var printHelper = new P3100Helper();
-					printHelper.ComPrinter(printGrid, Global.printerInfoModel.comNumber, cb_lableWidth.SelectedValue.ToString(), isHorizontal, printerModel, Global.MatrixTransform, 0);
+					printHelper.ComPrinter(printGrid, Global.printerInfoModel.comNumber, cb_lableWidth.SelectedValue.ToString(), isHorizontal, printerModel);
 				}
 			}
 		}
@@ -669,7 +669,7 @@ namespace RenviRo
 					else
 					{
 						var printHelper = new P3100Helper();
-						printHelper.ComPrinter(printGrid, Global.printerInfoModel.comNumber, cb_lableWidth.SelectedValue.ToString(), isHorizontal, myPrinterModel, Global.MatrixTransform, printRows);
+						printHelper.ComPrinter(printGrid, Global.printerInfoModel.comNumber, cb_lableWidth.SelectedValue.ToString(), isHorizontal, myPrinterModel);
 					}
 				}
 				MatrixTransform resetTransform = new MatrixTransform();

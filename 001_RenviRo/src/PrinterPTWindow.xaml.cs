@@ -134,7 +134,7 @@ namespace RenviRo
                 // Value was checked for null above, and the up-down's Minimum of 1 bounds it from
                 // below.
                 printerModel.CopyNumber = num_CopyNum.Value.Value;
-                printerModel.AutoPage = cb_AutoPage.IsChecked.Value;
+                printerModel.AutoPage = printerModel.IsBulkPrint && cb_AutoPage.IsChecked.Value;
                 // Saved to the shared printer settings so the next dialog restores the same
                 // choices.
                 Global.printerInfoModel.PrintDensity = com_PrintDensity.SelectedIndex;

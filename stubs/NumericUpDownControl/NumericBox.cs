@@ -1,5 +1,5 @@
 // Stand-in for the NumericUpDownControl library, which no package registry serves: the whole-number
-// box with up/down buttons that InsertTableWindow and PrinterWindow use.
+// box with up/down buttons that InsertTableWindow and PrinterWindow use (counts: it starts at 1 and goes no lower).
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
@@ -10,9 +10,10 @@ namespace NumericUpDownControl
     public class NumericBox : UserControl
     {
         public static readonly DependencyProperty ValueProperty = DependencyProperty.Register("Value", typeof(int), typeof(NumericBox),
-            new FrameworkPropertyMetadata(0, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, (d, e) => ((NumericBox)d).textBox.Text = e.NewValue.ToString()));
+            new FrameworkPropertyMetadata(1, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, (d, e) => ((NumericBox)d).textBox.Text = e.NewValue.ToString(),
+                (d, value) => System.Math.Max(1, (int)value)));
 
-        private readonly TextBox textBox = new TextBox { Text = "0", VerticalContentAlignment = VerticalAlignment.Center };
+        private readonly TextBox textBox = new TextBox { Text = "1", VerticalContentAlignment = VerticalAlignment.Center };
 
         public NumericBox()
         {

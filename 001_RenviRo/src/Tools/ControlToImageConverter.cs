@@ -70,7 +70,7 @@ namespace RenviRo.Tools
                 {
                     context.DrawRectangle(Brushes.White, null, rect);
                 }
-                context.DrawRectangle(new VisualBrush(element) { Stretch = Stretch.Fill }, null, rect);
+                context.DrawRectangle(new VisualBrush(element) { Stretch = Stretch.Fill, ViewboxUnits = BrushMappingMode.Absolute, Viewbox = new Rect(size) }, null, rect);
             }
             RenderTargetBitmap bitmap = new RenderTargetBitmap(System.Math.Max(1, width), System.Math.Max(1, height), 96, 96, PixelFormats.Pbgra32);
             bitmap.Render(visual);

@@ -41,18 +41,19 @@ namespace RenviRo.Tools
         }
 
         /// <summary>
-        /// 标签按 scale 倍截图后送打印机：标签尺寸(宽 PageSize，长 LableLength，毫米)、方向、无边距，每份一页
+        /// 标签按 scale 倍截图后送打印机：纸张为标签自身尺寸(宽 PaperWidth × 高 PaperHeight，毫米)、纵向、无边距
         /// </summary>
         protected void Print(Grid printGrid, PrinterModel printerModel, double scale)
         {
             Bitmap label = ControlToImageConverter.CreateNotRanderElementScreenshot(printGrid, true, scale);
-            Queue<Bitmap> pages = new Queue<Bitmap>(GetPages(label, printerModel));
+            Queue<Bitmap> pages = new Queue<Bitmap>(GetPages(label, printerModel, Global.printerInfoModel.PrintDirection));
             PrintDocument document = new PrintDocument();
             document.PrinterSettings.PrinterName = DriverName;
-            document.DefaultPageSettings.Landscape = printerModel.LabelHorizontal;
+            document.DefaultPageSettings.Landscape = false;
             // 纸张尺寸以百分之一英寸计
-            double widthMm = double.Parse(printerModel.PageSize.Split('m')[0]);
-            document.DefaultPageSettings.PaperSize = new PaperSize(printerModel.PageSize, (int)Math.Round(widthMm / 0.254), (int)Math.Round(printerModel.LableLength / 0.254));
+            double widthMm = Global.printerInfoModel.PaperWidth;
+            double heightMm = Global.printerInfoModel.PaperHeight;
+            document.DefaultPageSettings.PaperSize = new PaperSize("Label", (int)Math.Round(widthMm / 0.254), (int)Math.Round(heightMm / 0.254));
             document.DefaultPageSettings.Margins = new Margins(0, 0, 0, 0);
             document.PrintPage += (sender, e) =>
             {
@@ -63,17 +64,25 @@ namespace RenviRo.Tools
         }
 
         /// <summary>
-        /// 每份一页(至少一页)：标签图片，镜像时左右翻转
+        /// 标签图片按打印方向旋转(同串口打印：1 转270°，2 转90°，3 转180°)；自动出纸时一页(份数由批量打印重复)，否则每份一页
         /// </summary>
-        public static List<Bitmap> GetPages(Bitmap label, PrinterModel printerModel)
+        public static List<Bitmap> GetPages(Bitmap label, PrinterModel printerModel, int printDirection)
         {
             Bitmap page = (Bitmap)label.Clone();
-            if (printerModel.isMirrir)
+            if (printDirection == 1)
             {
-                page.RotateFlip(RotateFlipType.RotateNoneFlipX);
+                page.RotateFlip(RotateFlipType.Rotate270FlipNone);
+            }
+            else if (printDirection == 2)
+            {
+                page.RotateFlip(RotateFlipType.Rotate90FlipNone);
+            }
+            else if (printDirection == 3)
+            {
+                page.RotateFlip(RotateFlipType.Rotate180FlipNone);
             }
             List<Bitmap> pages = new List<Bitmap>();
-            for (int i = 0; i < Math.Max(1, printerModel.CopyNumber); i++)
+            for (int i = 0; i < (printerModel.AutoPage ? 1 : printerModel.CopyNumber); i++)
             {
                 pages.Add(page);
             }

@@ -9,11 +9,9 @@ namespace RenviRo.Tools
     public class P3100Helper
     {
         /// <summary>
-        /// 串口打印：标签按纸宽缩放后由 SerialPortPrintHelper.ComPrinter 发送(份数、自动分页按 printerModel)
+        /// 串口打印：标签按纸宽缩放后由 SerialPortPrintHelper.ComPrinter 发送(份数、镜像按 printerModel)
         /// </summary>
-        /// <param name="scale">截图前已加在标签上的缩放比例</param>
-        /// <param name="printRows">批量打印时的数据行</param>
-        public void ComPrinter(FrameworkElement framework, string comNumber, string lableWidth, bool isHorizontal, PrinterModel printerModel, double scale, int printRows)
+        public void ComPrinter(FrameworkElement framework, string comNumber, string lableWidth, bool isHorizontal, PrinterModel printerModel)
         {
             new SerialPortPrintHelper().ComPrinter(framework, comNumber, lableWidth, isHorizontal, printerModel);
         }

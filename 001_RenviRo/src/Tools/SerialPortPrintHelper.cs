@@ -73,6 +73,10 @@ namespace RenviRo.Tools
             grayBitmap.UnlockBits(grayData);
             // This Bitmap constructor scales the image to the target size.
             Bitmap targetBitmap = new Bitmap(grayBitmap, targetWidth ,targetHeight);
+            if (printerModel != null && printerModel.isMirrir)
+            {
+                targetBitmap.RotateFlip(System.Drawing.RotateFlipType.RotateNoneFlipX);
+            }
 
             if (isHorizontal)
             {
