@@ -206,8 +206,12 @@ namespace RenviRo
         private void Init()
         {
             Bitmap bitmap = ImageSourceToBitmap(this.img_source.Source);
-            System.IO.MemoryStream stream = new System.IO.MemoryStream(); bitmap.Save(stream, ImageFormat.Png); stream.Position = 0;
-            this.originalMagickImage = new MagickImage(stream);
+            using (System.IO.MemoryStream stream = new System.IO.MemoryStream())
+            {
+                bitmap.Save(stream, ImageFormat.Png);
+                stream.Position = 0;
+                this.originalMagickImage = new MagickImage(stream);
+            }
         }
         public Bitmap ImageSourceToBitmap(ImageSource imageSource)
         {

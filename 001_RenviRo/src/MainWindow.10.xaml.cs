@@ -4,6 +4,7 @@ using RenviRo.Tools;
 using TorveRex;
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
@@ -92,6 +93,9 @@ namespace RenviRo
                 double widthPx = dPI.GetMmToPx(width);
 
                 Grid topGrid = grid.Parent as Grid;
+                // 纸张预览面板和虚线框随方向交换尺寸和边距，同新建标签
+                Grid preview = topGrid.Parent as Grid;
+                System.Windows.Shapes.Rectangle back = preview.Children.OfType<System.Windows.Shapes.Rectangle>().First();
 
                 // In portrait the width is fixed and the height stays on Auto, with the label
                 // length as its minimum, so the label grows downwards with its content.
@@ -100,24 +104,36 @@ namespace RenviRo
                     // The old minimum is cleared before the new size is set, so a minimum left
                     // over from the other orientation cannot keep the label too large.
                     topGrid.MinWidth = 0;
-                    topGrid.Width = widthPx;
+                    topGrid.Width = widthPx - PaperMargin * 2;
                     topGrid.Height = double.NaN;
                     topGrid.MinHeight = heightPx;
-                    grid.Width = widthPx;
+                    grid.Width = widthPx - PaperMargin * 2;
                     grid.MinWidth = 0;
                     grid.Height = double.NaN;
                     grid.MinHeight = heightPx;
+                    topGrid.Margin = new Thickness(PaperMargin, dBlankPX, PaperMargin, dBlankPX);
+                    back.Margin = new Thickness(PaperMargin - 1, dBlankPX - 1, PaperMargin - 1, dBlankPX - 1);
+                    back.Width = widthPx - PaperMargin * 2 + 2;
+                    back.Height = double.NaN;
+                    preview.Width = widthPx;
+                    preview.Height = double.NaN;
                 }
                 else
                 {
                     topGrid.MinHeight = 0;
-                    topGrid.Height = widthPx;
+                    topGrid.Height = widthPx - PaperMargin * 2;
                     topGrid.Width = double.NaN;
                     topGrid.MinWidth = heightPx;
                     grid.MinHeight = 0;
-                    grid.Height = widthPx;
+                    grid.Height = widthPx - PaperMargin * 2;
                     grid.Width = double.NaN;
                     grid.MinWidth = heightPx;
+                    topGrid.Margin = new Thickness(dBlankPX, PaperMargin, dBlankPX, PaperMargin);
+                    back.Margin = new Thickness(dBlankPX - 1, PaperMargin - 1, dBlankPX - 1, PaperMargin - 1);
+                    back.Height = widthPx - PaperMargin * 2 + 2;
+                    back.Width = double.NaN;
+                    preview.Height = widthPx;
+                    preview.Width = double.NaN;
                 }
 
             }
@@ -168,6 +184,14 @@ namespace RenviRo
                 if (cm != null)
                 {
                     UIElement target = cm.PlacementTarget;
+                    // 整个表格的菜单(TabMenu2)挂在表格内的 gridBorder 上：按表格复制，剪切时删除的也是这个表格
+                    ContentControl tableControl = (target as FrameworkElement)?.Parent as ContentControl;
+                    if (tableControl != null && tableControl.Name.Contains("cc_table"))
+                    {
+                        checkControlName = tableControl.Name;
+                        GetTableCopy(tableControl);
+                        return;
+                    }
                     bool isCut = false;
                     // Cut is recognised by the menu header text, so renaming that menu item turns
                     // cut into a plain copy.

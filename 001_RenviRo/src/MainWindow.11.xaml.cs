@@ -619,6 +619,38 @@ namespace RenviRo
 					lineWindow.TransfEvent += LineWindow_TransfEvent;
 					lineWindow.ShowDialog();
 				}
+				else if (grid != null && grid.Name.Contains("gridBorder"))
+				{
+					// 整个表格的属性：按表格当前的行列、线型、位置、大小和角度打开表格窗口，确定后由 SetTable 修改
+					ContentControl tableControl = grid.Parent as ContentControl;
+					Grid tabMainGrid = grid.Children[0] as Grid;
+					RotateTransform transform = tableControl.LayoutTransform as RotateTransform;
+					InsertTableModel insertTableModel = new InsertTableModel()
+					{
+						Rows = (tabMainGrid.RowDefinitions.Count + 1) / 2,
+						Col = (tabMainGrid.ColumnDefinitions.Count + 1) / 2,
+						OldRows = tabMainGrid.RowDefinitions.Count,
+						OldCol = tabMainGrid.ColumnDefinitions.Count,
+						LineStyle = Convert.ToInt32(tableControl.Tag),
+						Hlength = tableControl.Margin.Left,
+						Vlength = tableControl.Margin.Top,
+						Wlength = tableControl.Width,
+						Elength = tableControl.Height,
+						IsSaveSize = true,
+						Rotate = transform != null ? transform.Angle : 0,
+						isAgin = true,
+						tabControlName = tabMainGrid.Name,
+						ContentControlName = tableControl.Name,
+						dBlank = dBlankPX,
+						paperMargin = PaperMargin,
+						isHorizontal = isHorizontal
+					};
+					InsertTableWindow insertTableWindow = new InsertTableWindow(insertTableModel);
+					insertTableWindow.Owner = this;
+					insertTableWindow.ShowInTaskbar = false;
+					insertTableWindow.TransfEvent += InsertTableWindow_TransfEvent;
+					insertTableWindow.ShowDialog();
+				}
 				else
 				{
 					#region 1 @@打开新建标签信息的属性编辑窗口

@@ -62,6 +62,64 @@ namespace RenviRo
                 wfh_RulerV.Child = rulerControl2;
             }
         }
+
+        /// <summary>
+        /// 标尺(WindowsFormsHost)画在 WPF 内容之上：新建标签面板显示时隐藏
+        /// </summary>
+        private void grid_newLabel_IsVisibleChanged(object sender, DependencyPropertyChangedEventArgs e)
+        {
+            Visibility rulerVisibility = grid_newLabel.IsVisible ? Visibility.Collapsed : Visibility.Visible;
+            wfh_RulerH.Visibility = rulerVisibility;
+            wfh_RulerV.Visibility = rulerVisibility;
+        }
+        #endregion
+
+        #region 按键
+        /// <summary>
+        /// Shift 按住时表格单元格按范围选择；Ctrl+C / Ctrl+X / Ctrl+V 和 Del 走复制、剪切、粘贴、删除的键盘路径
+        /// (文本框有焦点时这些路径让文本框自己处理，所以事件不标记为已处理)
+        /// </summary>
+        private void Window_PreviewKeyDown(object sender, KeyEventArgs e)
+        {
+            // 输入框(字号、长度等)里的按键留给输入框
+            if (e.OriginalSource is TextBox)
+            {
+                return;
+            }
+            if (e.Key == Key.LeftShift || e.Key == Key.RightShift)
+            {
+                isShift = true;
+            }
+            else if (e.Key == Key.Delete)
+            {
+                btn_Delete_Click(null, null);
+            }
+            else if (Keyboard.Modifiers == ModifierKeys.Control && (e.Key == Key.C || e.Key == Key.X || e.Key == Key.V))
+            {
+                isKeyboard = true;
+                if (e.Key == Key.C)
+                {
+                    btn_Copy_Click(null, null);
+                }
+                else if (e.Key == Key.X)
+                {
+                    btn_Cut_Click(null, null);
+                }
+                else
+                {
+                    cm_Paste_Click(null, null);
+                }
+                isKeyboard = false;
+            }
+        }
+
+        private void Window_PreviewKeyUp(object sender, KeyEventArgs e)
+        {
+            if (e.Key == Key.LeftShift || e.Key == Key.RightShift)
+            {
+                isShift = false;
+            }
+        }
         #endregion
 
         #region 版本更新
@@ -88,6 +146,14 @@ namespace RenviRo
         #endregion
 
         #region 文本框
+        /// <summary>
+        /// 插入文本：在标签左上角插入一个空文本框，获得焦点后直接输入
+        /// </summary>
+        private void btn_InsertText_Click(object sender, RoutedEventArgs e)
+        {
+            SetWord("", "", PaperMargin + 5, PaperMargin + 5, true);
+        }
+
         /// <summary>
         /// 点击文本框：记为当前文本框，DockPanel 中的文本框同时选中其面板
         /// </summary>

@@ -451,7 +451,7 @@ namespace RenviRo
         /// </summary>
         private void btn_TopAlign_Click(object sender, RoutedEventArgs e)
         {
-
+            SetVerticalAlignment(System.Windows.VerticalAlignment.Top);
         }
 
         /// <summary>
@@ -459,7 +459,41 @@ namespace RenviRo
         /// </summary>
         private void btn_VerticalCenter_Click(object sender, RoutedEventArgs e)
         {
+            SetVerticalAlignment(System.Windows.VerticalAlignment.Center);
+        }
 
+        /// <summary>
+        /// 设置所选文本(多选时其中的文本)在文本框中的垂直对齐方式
+        /// </summary>
+        private void SetVerticalAlignment(System.Windows.VerticalAlignment alignment)
+        {
+            Grid printGrid = GetPrintGrid();
+            if (printGrid != null)
+            {
+                List<RichTextBox> rtbList = new List<RichTextBox>();
+                if (checkAllList != null && checkAllList.Count > 0)
+                {
+                    foreach (string imName in checkAllList)
+                    {
+                        ContentControl cc = printGrid.FindName(imName) as ContentControl;
+                        if (cc != null && cc.Name.Contains("dp") && cc.Content is Grid)
+                        {
+                            rtbList.Add(((Grid)cc.Content).Children[0] as RichTextBox);
+                        }
+                    }
+                }
+                else if (!String.IsNullOrEmpty(checkRichTextBoxName))
+                {
+                    rtbList.Add(printGrid.FindName(checkRichTextBoxName) as RichTextBox);
+                }
+                foreach (RichTextBox rtb in rtbList)
+                {
+                    if (rtb != null)
+                    {
+                        rtb.VerticalAlignment = alignment;
+                    }
+                }
+            }
         }
         /// <summary>
         /// 设置对齐方式

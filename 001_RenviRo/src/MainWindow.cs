@@ -543,6 +543,14 @@ namespace RenviRo
 
         private void Grid_MouseRightButtonDown(object sender, MouseButtonEventArgs e)
         {
+            // 右键点在标签的元素上：其菜单各项可用；只有点在空白标签上时菜单只剩粘贴
+            Grid printGrid = GetPrintGrid();
+            Visual source = e.OriginalSource as Visual;
+            if (printGrid != null && e.OriginalSource != printGrid && (source == null || printGrid.IsAncestorOf(source)))
+            {
+                SetContextMenuIsEnable();
+                return;
+            }
             bool isCopy = false;
             // A failed clipboard read leaves isCopy false, so paste stays disabled.
             ContextMenu contextMenu = (ContextMenu)FindResource("ContextMenu");
