@@ -9,6 +9,7 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Documents;
 using System.Windows.Input;
 using System.Windows.Media;
+using System.Windows.Media.Imaging;
 using Newtonsoft.Json.Linq;
 using RenviRo.Tools;
 using RenviRo.UserControlDemo;
@@ -461,14 +462,23 @@ namespace RenviRo
                 }
                 else
                 {
-                    if (item is ContentControl && item.Name.Contains("dp"))
-                    {
-                        // 文本按 SetWord 读取时减去的偏移保存
-                        point = new Point(point.X + 10, point.Y + 5);
-                    }
                     string[] style = GetTextStyle(item);
-                    element = JObject.Parse(ControlToJsonHelper.GetControlToJson(item, Panel.GetZIndex(item), point, GetElementAngle(item), style[0], style[1], style[2], style[3]));
+                    double angle = GetElementAngle(item);
+                    element = JObject.Parse(ControlToJsonHelper.GetControlToJson(item, Panel.GetZIndex(item), point, angle, style[0], style[1], style[2], style[3]));
                     JObject location = (JObject)element["location"];
+                    JObject metaData = (JObject)element["metaData"];
+                    RichTextBox richTextBox = GetTextBox(item);
+                    if (richTextBox != null)
+                    {
+                        SetTextSaveJson(item, richTextBox, angle, location, metaData);
+                        metaData["textInfo"]["isWhiteOnBlack"] = style[3];
+                    }
+                    else if (item.Name.StartsWith("cc_outer") || item.Name.StartsWith("cc_icon"))
+                    {
+                        // 边框按 frameId、图标按 facialId 保存其类别，打开时 SetAllImage 还原
+                        Image image = (Image)((ContentControl)item).Content;
+                        metaData[item.Name.StartsWith("cc_outer") ? "frameId" : "facialId"] = item.Name.StartsWith("cc_outer") ? Path.GetFileNameWithoutExtension(image.Tag.ToString()) : image.Tag.ToString();
+                    }
                     foreach (string key in new[] { "x", "y", "width", "height" })
                     {
                         location[key] = dpi.GetPxToMm((double)location[key]);
@@ -476,17 +486,19 @@ namespace RenviRo
                 }
                 content.Add(element);
             }
+            // 背景取标签上的背景图片(新建时插入的，或打开文件时还原的)
             string background = "";
-            if (!string.IsNullOrWhiteSpace(Global.backGridImagePath) && File.Exists(Global.backGridImagePath))
+            Image backImage = printGrid.Children.OfType<Image>().FirstOrDefault();
+            if (backImage != null && backImage.Source is BitmapSource)
             {
-                background = "data:image/png;base64," + Convert.ToBase64String(File.ReadAllBytes(Global.backGridImagePath));
+                background = "data:image/png;base64," + Convert.ToBase64String(GetPngBytes((BitmapSource)backImage.Source));
             }
             double blank = dpi.GetPxToMm(dBlankPX);
             double margin = dpi.GetPxToMm(PaperMargin);
             JObject page = new JObject
             {
                 ["timestamp"] = DateTime.Now.ToString("yyyyMMddHHmmss"),
-                ["screenshot"] = "",
+                ["screenshot"] = "data:image/png;base64," + Convert.ToBase64String(GetPngBytes(ControlToImageConverter.GetImageOfControl(printGrid, ImageType.Png))),
                 ["screenshotUrl"] = "",
                 ["textInfo"] = new JObject
                 {
@@ -514,19 +526,67 @@ namespace RenviRo
         }
 
         /// <summary>
+        /// 文本元素(ContentControl 或 DockPanel)中的文本框，不是文本时为 null
+        /// </summary>
+        private RichTextBox GetTextBox(FrameworkElement item)
+        {
+            if (item is DockPanel)
+            {
+                return ((DockPanel)item).Children[0] as RichTextBox;
+            }
+            if (item is ContentControl && item.Name.Contains("dp") && ((ContentControl)item).Content is Grid)
+            {
+                return ((Grid)((ContentControl)item).Content).Children[0] as RichTextBox;
+            }
+            return null;
+        }
+
+        /// <summary>
+        /// 文本的保存：位置、宽度是 SetWord(JsonDemoModel) 读取时所减偏移的逆运算(空白 dBlankPX、纸边距 PaperMargin、按角度和热敏的偏移，
+        /// 宽度减去读取时加上的 20)；日期保存 timeStamp 的文字、格式序号和格式，递变文本保存 gradient
+        /// </summary>
+        private void SetTextSaveJson(FrameworkElement item, RichTextBox richTextBox, double angle, JObject location, JObject metaData)
+        {
+            Point point = item.TranslatePoint(new Point(), GetPrintGrid());
+            double large = Global.printerInfoModel.supportHeatSensitive ? 10 : 21;
+            double[] offset = angle == 90 ? new[] { 5d, 10d } : angle == 180 ? new[] { large, 5d } : angle == 270 ? new[] { 5d, large } : new[] { 10d, 5d };
+            location["x"] = point.X + dBlankPX + offset[0];
+            location["y"] = point.Y + PaperMargin + offset[1];
+            location["width"] = item.ActualWidth - 20;
+            TextPropertyModel property = richTextBox.Tag as TextPropertyModel;
+            if (richTextBox.Name.Contains("rtb_date"))
+            {
+                metaData["type"] = "timeStamp";
+                metaData["timestampText"] = item.Tag != null ? item.Tag.ToString() : "";
+                metaData["timestampSelectIndex"] = richTextBox.Name.Split('_')[3];
+                metaData["timestampFormat"] = property != null ? property.TimeStampFormat : "";
+            }
+            else if (richTextBox.IsReadOnly && property != null && property.SourceText != null)
+            {
+                metaData["gradient"] = new JObject { ["direction"] = "", ["position"] = 0, ["initValue"] = property.SourceText, ["step"] = property.SelfGrowth.ToString(), ["count"] = property.SelfGrowthCount };
+            }
+        }
+
+        /// <summary>
+        /// 图片按 PNG 编码
+        /// </summary>
+        private byte[] GetPngBytes(BitmapSource source)
+        {
+            PngBitmapEncoder encoder = new PngBitmapEncoder();
+            encoder.Frames.Add(BitmapFrame.Create(source));
+            using (MemoryStream stream = new MemoryStream())
+            {
+                encoder.Save(stream);
+                return stream.ToArray();
+            }
+        }
+
+        /// <summary>
         /// 文本的加粗、斜体、下划线、反白("true"/"false")；不是文本时都为 "false"
         /// </summary>
         private string[] GetTextStyle(FrameworkElement item)
         {
-            RichTextBox richTextBox = item as RichTextBox;
-            if (item is DockPanel)
-            {
-                richTextBox = ((DockPanel)item).Children[0] as RichTextBox;
-            }
-            else if (item is ContentControl && item.Name.Contains("dp") && ((ContentControl)item).Content is Grid)
-            {
-                richTextBox = ((Grid)((ContentControl)item).Content).Children[0] as RichTextBox;
-            }
+            RichTextBox richTextBox = item as RichTextBox ?? GetTextBox(item);
             if (richTextBox == null)
             {
                 return new[] { "false", "false", "false", "false" };
@@ -632,12 +692,16 @@ namespace RenviRo
 
         #region 打开：按 json 模型放置元素
         /// <summary>
-        /// 按模型放置刚生成的元素(checkControlName)：粘贴时位置为像素，打开文件时位置相对纸张；并设置大小和角度(转其内容，表格转自身)
+        /// 按模型放置刚生成的元素(checkControlName，ShowDemo 在生成前清空，没有生成时不放置)：粘贴时位置为像素，打开文件时位置相对纸张；并设置大小和角度(转其内容，表格转自身)
         /// </summary>
         private void SetElementPlace(JsonDemoModel model, bool isParse, bool rotateContainer)
         {
             Grid printGrid = GetPrintGrid();
             ContentControl cc = printGrid.FindName(checkControlName) as ContentControl;
+            if (cc == null)
+            {
+                return;
+            }
             Thickness gridRec = ((FrameworkElement)printGrid.Parent).Margin;
             double left = isParse ? model.Left + 5 * PasteNum : model.Left - gridRec.Left;
             double top = isParse ? model.Top + 5 * PasteNum : model.Top - gridRec.Top;
@@ -664,7 +728,14 @@ namespace RenviRo
                 Directory.CreateDirectory(tempPath);
                 string file = Path.Combine(tempPath, "img" + DateTime.Now.ToString("yyyyMMddHHmmssffff") + ".png");
                 File.WriteAllBytes(file, Convert.FromBase64String(coding.Substring(coding.IndexOf(",") + 1)));
-                SetInsertImage(file, model.Type.Equals("facial") ? "icon" : "insert");
+                // 图标、边框(frameId)、图片各按其插入方式生成
+                SetInsertImage(file, model.Type.Equals("facial") ? "icon" : !string.IsNullOrEmpty(model.FrameId) ? "outer" : "insert");
+                Image icon = (GetPrintGrid().FindName(checkControlName) as ContentControl)?.Content as Image;
+                if (icon != null && model.Type.Equals("facial"))
+                {
+                    // 图标的类别(插入图标时的 Tag：类别A_类别B)
+                    icon.Tag = model.FacialId != null && model.FacialId.Contains("_") ? model.FacialId : "_";
+                }
             }
             SetElementPlace(model, isParse, false);
         }
@@ -728,6 +799,12 @@ namespace RenviRo
                 tabMainGrid.ColumnDefinitions[cellModel.Col * 2].Width = new GridLength(cellModel.Width, GridUnitType.Star);
                 Grid.SetRowSpan(cell, Math.Max(1, cellModel.RowSpan));
                 Grid.SetColumnSpan(cell, Math.Max(1, cellModel.ColSpan));
+                if (cellModel.RowSpan > 1 || cellModel.ColSpan > 1)
+                {
+                    // 合并的单元格盖住其下的单元格和分隔线，同 tab_mergr_Click
+                    cell.Margin = new Thickness(-1);
+                    Panel.SetZIndex(cell, 100);
+                }
                 if (cellModel.FontSize > 0)
                 {
                     cell.Tag = new TextPropertyModel { FontSize = cellModel.FontSize.ToString() };

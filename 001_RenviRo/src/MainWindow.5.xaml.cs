@@ -112,11 +112,16 @@ namespace RenviRo
                 PaperMargin = pageMargins;
                 SetNew(jsonPageModel, filePath);
                 Global.backGridImagePath = "";
+                // 新选项卡先排版，元素按标签的实际大小生成
+                UpdateLayout();
             }
             if (jdmList != null && jdmList.Count > 0)
             {
                 foreach (var item in jdmList)
                 {
+                    // 只放置本次生成的元素，并按保存的层次(index)排列
+                    checkControlName = "";
+                    int childCount = GetPrintGrid().Children.Count;
                     //文字
                     if (item.Type.Equals("text") || item.Type.Equals("timeStamp"))
                     {
@@ -150,6 +155,10 @@ namespace RenviRo
                     if (item.Type.Equals("shape"))
                     {
                         SetShape(item, isParse, pageMargins);
+                    }
+                    if (GetPrintGrid().Children.Count > childCount)
+                    {
+                        Panel.SetZIndex(GetPrintGrid().Children[childCount], item.Index);
                     }
                 }
             }
@@ -282,6 +291,10 @@ namespace RenviRo
             gridRec.RegisterName(printConter.Name, printConter);
             if (jsonPageModel.LableDirection == "vertical")
             {
+                // 纵向标签：纸张边距在左右、空白在上下，同新建标签
+                isHorizontal = false;
+                gridRec.Margin = new Thickness(PaperMargin, dBlankPX, PaperMargin, dBlankPX);
+                rec.Margin = new Thickness(PaperMargin - 1, dBlankPX - 1, PaperMargin - 1, dBlankPX - 1);
                 printConter.MinWidth = 0;
                 printConter.Width = jsonPageModel.Width - PaperMargin * 2;
                 printConter.Height = double.NaN;
@@ -309,6 +322,7 @@ namespace RenviRo
             }
             else if (jsonPageModel.LableDirection == "horizontal")
             {
+                isHorizontal = true;
                 printConter.Height = jsonPageModel.Height - PaperMargin * 2;
                 printConter.Width = double.NaN;
                 printConter.MinWidth = jsonPageModel.Width - dBlankPX * 2;
@@ -475,9 +489,18 @@ namespace RenviRo
             {
                 Thread.Sleep(1);
                 timeID = System.DateTime.Now.ToString("yyyyMMddHHmmssffff");
-                tpname = "rtb_date_" + timeID + "_" + model.TimestampSelectIndex;
+                tpname = "rtb_date_" + timeID.Substring(0, 14) + "_" + model.TimestampSelectIndex + "_" + timeID.Substring(14);
                 RTB.IsReadOnly = true;
                 dp.Tag = model.TimestampText == null ? "" : model.TimestampText;//为后面批量打印服务
+                tpModel.TimeStampFormat = model.TimestampFormat;
+            }
+            else if (model.InitValue != null)
+            {
+                // 递变文本：起始值、增量和次数回到文本属性，再次递变时沿用
+                tpModel.SourceText = model.InitValue;
+                tpModel.SelfGrowth = Convert.ToInt32(model.Step);
+                tpModel.SelfGrowthCount = model.Count;
+                RTB.IsReadOnly = true;
             }
             RTB.Name = tpname;
             RTB.VerticalScrollBarVisibility = ScrollBarVisibility.Disabled;

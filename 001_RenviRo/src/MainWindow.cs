@@ -768,7 +768,6 @@ namespace RenviRo
             {
                 SaveAs();
             }
-            Global.isEdit = false;
         }
 
         private void SaveUIConfig()

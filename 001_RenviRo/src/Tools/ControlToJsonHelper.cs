@@ -104,7 +104,7 @@ namespace RenviRo.Tools
                                 // dictionary. The template stores that dictionary's string value,
                                 // and the loaders later map the string back to its key.
                                 string qrCodeType = Global.qRcodeTypeDic[Convert.ToInt32(ctrlArray[1])];
-                                strBuilder.AppendFormat("\"type\":\"{0}\",\"imgCoding\":\"{1}\",\"qrcodeInfo\":\"{2}\",\"qrCodeType\":\"{3}\",\"checkType\":\"{4}\"", "QRCode", "data:image/png;base64," + imageCodeing, cc.Tag, qrCodeType, ctrlArray[2]);
+                                strBuilder.AppendFormat("\"type\":\"{0}\",\"imgCoding\":\"{1}\",\"qrcodeInfo\":\"{2}\",\"qrCodeType\":\"{3}\",\"checkType\":\"{4}\"", "QRCode", "data:image/png;base64," + imageCodeing, System.Web.HttpUtility.JavaScriptStringEncode(cc.Tag.ToString()), qrCodeType, ctrlArray[2]);
                             }
                             else if (ctrlArray[0].Equals("bar"))//条形码
                             {
@@ -211,8 +211,8 @@ namespace RenviRo.Tools
 
                                     strBuilder.AppendFormat("\"type\":\"{0}\",", "text");
                                     strBuilder.Append("\"textInfo\":{");
-                                    strBuilder.AppendFormat("\"textContent\": \"{0}\",\"fontSize\" : \"{1}\",\"fontId\":\"{2}\",\"fontName\": \"{3}\",\"fontUrl\": \"{4}\",\"fontAli\": \"{5}\",\"isBold\": {6},\"isItalic\": {7},\"isUnderLine\": {8},\"fontSpacing\":{9},\"lineSpacing\":{10},\"autoWrap\":{11},\"deleteLine\":{12},\"textControl\":\"{13}\",\"isWhiteOnBlack\": {14}",
-                                                            strContent,
+                                    strBuilder.AppendFormat("\"textContent\": \"{0}\",\"fontSize\" : \"{1}\",\"fontId\":\"{2}\",\"fontName\": \"{3}\",\"fontUrl\": \"{4}\",\"fontAli\": \"{5}\",\"isBold\": \"{6}\",\"isItalic\": \"{7}\",\"isUnderLine\": \"{8}\",\"fontSpacing\":{9},\"lineSpacing\":{10},\"autoWrap\":{11},\"deleteLine\":{12},\"textControl\":\"{13}\",\"isWhiteOnBlack\": \"{14}\"",
+                                                            System.Web.HttpUtility.JavaScriptStringEncode(strContent),
                                                             fontSize,
                                                             "",
                                                             myRichTextBox.FontFamily.ToString(),
@@ -502,8 +502,8 @@ namespace RenviRo.Tools
                             strBuilder.Append("\"textInfo\":{");
                             // The panel text omits isWhiteOnBlack, so the loaders fall back to
                             // "false" for it.
-                            strBuilder.AppendFormat("\"textContent\": \"{0}\",\"fontSize\" : \"{1}\",\"fontId\":\"{2}\",\"fontName\": \"{3}\",\"fontUrl\": \"{4}\",\"fontAli\": \"{5}\",\"isBold\": {6},\"isItalic\": {7},\"isUnderLine\": {8},\"fontSpacing\":{9},\"lineSpacing\":{10},\"autoWrap\":{11},\"deleteLine\":{12},\"textControl\":\"{13}\"",
-                                                    strContent,
+                            strBuilder.AppendFormat("\"textContent\": \"{0}\",\"fontSize\" : \"{1}\",\"fontId\":\"{2}\",\"fontName\": \"{3}\",\"fontUrl\": \"{4}\",\"fontAli\": \"{5}\",\"isBold\": \"{6}\",\"isItalic\": \"{7}\",\"isUnderLine\": \"{8}\",\"fontSpacing\":{9},\"lineSpacing\":{10},\"autoWrap\":{11},\"deleteLine\":{12},\"textControl\":\"{13}\"",
+                                                    System.Web.HttpUtility.JavaScriptStringEncode(strContent),
                                                     fontSize,
                                                     "",
                                                     myRichTextBox.FontFamily.ToString(),
@@ -698,7 +698,7 @@ namespace RenviRo.Tools
                             // throws. The one exception is isWhiteOnBlack, which defaults to
                             // "false". Trim removes the quotes that string tokens may carry after
                             // ToString.
-                            jdm.TextContent = textInfoJo.Property("textContent").Value.ToString().Trim('\"');
+                            jdm.TextContent = textInfoJo.Property("textContent").Value.ToString();
                             jdm.FontSize = Double.Parse(textInfoJo.Property("fontSize").Value.ToString().Trim('\"'));
                             jdm.FontId = textInfoJo.Property("fontId").Value.ToString().Trim('\"');
                             jdm.FontName = textInfoJo.Property("fontName").Value.ToString().Trim('\"');
@@ -852,7 +852,7 @@ namespace RenviRo.Tools
                                 {
                                     string tableTextInfoStr = tableItem.Property("textInfo").Value.ToString();
                                     JObject tableTextInfoJo = JObject.Parse(tableTextInfoStr);
-                                    tableModel.TextContent = tableTextInfoJo.Property("textContent").Value.ToString().Trim('\"');
+                                    tableModel.TextContent = tableTextInfoJo.Property("textContent").Value.ToString();
                                     tableModel.FontSize = Double.Parse(tableTextInfoJo.Property("fontSize").Value.ToString().Trim('\"'));
                                     tableModel.FontId = tableTextInfoJo.Property("fontId").Value.ToString().Trim('\"');
                                     tableModel.FontName = tableTextInfoJo.Property("fontName").Value.ToString().Trim('\"');
@@ -1034,7 +1034,7 @@ namespace RenviRo.Tools
                                 {
                                     string textContentStr = metaDataJo.Property("textInfo").Value.ToString();
                                     JObject textContentJo = JObject.Parse(textContentStr);
-                                    jdm.TextContent = textContentJo.Property("textContent").Value.ToString().Trim('\"');
+                                    jdm.TextContent = textContentJo.Property("textContent").Value.ToString();
                                     jdm.FontSize = Double.Parse(textContentJo.Property("fontSize").Value.ToString().Trim('\"'));
                                     jdm.FontId = textContentJo.Property("fontId").Value.ToString().Trim('\"');
                                     jdm.FontName = textContentJo.Property("fontName").Value.ToString().Trim('\"');
@@ -1176,10 +1176,9 @@ namespace RenviRo.Tools
                                 }
                                 if (metaDataJo.Property("table") != null && metaDataJo.Property("table").Value.ToString() != "")
                                 {
-                                    // jtList is replaced whenever an element carries a table, so
-                                    // the page model ends up holding only the cells of the last
-                                    // table in the content array.
-                                    jtList = new List<JsonTableModel>();
+                                    // Every table's cells go into the one list, told apart by
+                                    // their TableId.
+                                    jtList = jtList ?? new List<JsonTableModel>();
                                     string tableStr = metaDataJo.Property("table").Value.ToString();
                                     JArray tableJa = JArray.Parse(tableStr);
                                     JsonTableModel tableModel = null;
@@ -1214,7 +1213,7 @@ namespace RenviRo.Tools
                                         {
                                             string tableTextInfoStr = tableItem.Property("textInfo").Value.ToString();
                                             JObject tableTextInfoJo = JObject.Parse(tableTextInfoStr);
-                                            tableModel.TextContent = tableTextInfoJo.Property("textContent").Value.ToString().Trim('\"');
+                                            tableModel.TextContent = tableTextInfoJo.Property("textContent").Value.ToString();
                                             tableModel.FontSize = Double.Parse(tableTextInfoJo.Property("fontSize").Value.ToString().Trim('\"'));
                                             tableModel.FontId = tableTextInfoJo.Property("fontId").Value.ToString().Trim('\"');
                                             tableModel.FontName = tableTextInfoJo.Property("fontName").Value.ToString().Trim('\"');
@@ -1336,7 +1335,7 @@ namespace RenviRo.Tools
                             {
                                 string textInfoStr = metaDataJo.Property("textInfo").Value.ToString();
                                 JObject textInfoJo = JObject.Parse(textInfoStr);
-                                jdm.TextContent = textInfoJo.Property("textContent").Value.ToString().Trim('\"');
+                                jdm.TextContent = textInfoJo.Property("textContent").Value.ToString();
                                 jdm.FontSize = Double.Parse(textInfoJo.Property("fontSize").Value.ToString().Trim('\"'));
                                 jdm.FontId = textInfoJo.Property("fontId").Value.ToString().Trim('\"');
                                 jdm.FontName = textInfoJo.Property("fontName").Value.ToString().Trim('\"');
@@ -1446,9 +1445,9 @@ namespace RenviRo.Tools
                             }
                             if (metaDataJo.Property("table") != null && metaDataJo.Property("table").Value.ToString() != "")
                             {
-                                // As in the other loaders, each table replaces the list, so only
-                                // the last table's cells are returned.
-                                jtList = new List<JsonTableModel>();
+                                // Every table's cells go into the one list, told apart by their
+                                // TableId.
+                                jtList = jtList ?? new List<JsonTableModel>();
                                 string tableStr = metaDataJo.Property("table").Value.ToString();
                                 JArray tja = JArray.Parse(tableStr);
                                 JsonTableModel tableModel = null;
@@ -1480,7 +1479,7 @@ namespace RenviRo.Tools
                                     {
                                         string tableTextInfoStr = tableItem.Property("textInfo").Value.ToString();
                                         JObject tableTextInfoJo = JObject.Parse(tableTextInfoStr);
-                                        tableModel.TextContent = tableTextInfoJo.Property("textContent").Value.ToString().Trim('\"');
+                                        tableModel.TextContent = tableTextInfoJo.Property("textContent").Value.ToString();
                                         tableModel.FontSize = Double.Parse(tableTextInfoJo.Property("fontSize").Value.ToString().Trim('\"'));
                                         tableModel.FontId = tableTextInfoJo.Property("fontId").Value.ToString().Trim('\"');
                                         tableModel.FontName = tableTextInfoJo.Property("fontName").Value.ToString().Trim('\"');
