@@ -293,21 +293,69 @@ namespace RenviRo
             List<string> sheets = null;
             if (dialog.FileName.EndsWith(".csv", StringComparison.OrdinalIgnoreCase))
             {
-                dtSource = ReadFileHelper.OpenCSV(dialog.FileName, true);
+                // 导入的数据都放在 dsSource 中(批量导入的标志)，dtSource 为显示的那张表
+                dsSource = new DataSet();
+                dsSource.Tables.Add(ReadFileHelper.OpenCSV(dialog.FileName, true));
             }
             else
             {
                 sheets = ReadFileHelper.ExcelToDataSet(dialog.FileName, out dsSource);
-                dtSource = dsSource.Tables.Count > 0 ? dsSource.Tables[0] : null;
             }
+            dtSource = dsSource.Tables.Count > 0 ? dsSource.Tables[0] : null;
+            importDic = new Dictionary<string, string>();
             Visibility sheetVisibility = sheets != null ? Visibility.Visible : Visibility.Collapsed;
             txt_CheckTab.Visibility = sheetVisibility;
             cb_CheckSheet.Visibility = sheetVisibility;
             cb_CheckSheet.ItemsSource = sheets;
+            btn_Bind.Visibility = Visibility.Visible;
+            btn_Find.Visibility = Visibility.Visible;
             if (dtSource != null && dtSource.Columns.Count > 0)
             {
                 SetDataGridBinding(dtSource);
+                OpenBindingDataWindow();
             }
+        }
+
+        /// <summary>
+        /// 标签上已有文本、条码、二维码时，导入数据后为它们绑定列(BindingDataOpenWindow)：结果写入 importDic，并显示当前行
+        /// </summary>
+        private void OpenBindingDataWindow()
+        {
+            Grid printGrid = GetPrintGrid();
+            Dictionary<string, string> controlDic = new Dictionary<string, string>();
+            foreach (FrameworkElement item in printGrid.Children.OfType<FrameworkElement>())
+            {
+                RichTextBox richTextBox = GetTextBox(item);
+                if (richTextBox != null && !richTextBox.Name.Contains("rtb_date"))
+                {
+                    controlDic[richTextBox.Name] = new TextRange(richTextBox.Document.ContentStart, richTextBox.Document.ContentEnd).Text.TrimEnd('\r', '\n');
+                }
+                else if (item.Name.StartsWith("cc_qr"))
+                {
+                    controlDic[((FrameworkElement)((ContentControl)item).Content).Name] = item.Tag.ToString();
+                }
+                else if (item.Name.StartsWith("cc_bar"))
+                {
+                    Image barImage = ((Grid)((ContentControl)item).Content).Children.OfType<Image>().First();
+                    controlDic[barImage.Name] = barImage.Tag.ToString();
+                }
+            }
+            if (controlDic.Count == 0)
+            {
+                return;
+            }
+            BindingDataOpenWindow bindingWindow = new BindingDataOpenWindow(new BindingDataModel { controlDic = controlDic, dtSource = dtSource, json = SetControlSaveJson() });
+            bindingWindow.Owner = this;
+            bindingWindow.ShowInTaskbar = false;
+            bindingWindow.TransfEvent += bindingDataModel =>
+            {
+                foreach (KeyValuePair<string, string> bind in bindingDataModel.bindingDic)
+                {
+                    importDic[bind.Key] = bind.Value;
+                }
+                dataGrid1_SelectionChanged(null, null);
+            };
+            bindingWindow.ShowDialog();
         }
 
         /// <summary>
