@@ -46,9 +46,9 @@ namespace RenviRo
             int OldColOperateCount = Convert.ToInt32(commandInfo.Object[11]);
             int OldRowCount = Convert.ToInt32(commandInfo.Object[12]);
             int OldLineStyle = Convert.ToInt32(commandInfo.Object[13]);
-            // The move and size values are offsets, not absolute values. They are added to the
-            // current margin and size and then pushed unchanged onto the reverse record. Example:
-            // with a left margin of 40 and an OldMoveX of -15, the left margin becomes 25.
+            // The move and size values are offsets (new minus old), not absolute values. They are
+            // taken off the current margin and size and pushed negated onto the reverse record.
+            // Example: with a left margin of 40 and an OldMoveX of 15, the left margin becomes 25.
             if (frameworkElement is ContentControl)
             {
                 // The type test above guarantees this cast is not null, so the rotation below
@@ -56,9 +56,9 @@ namespace RenviRo
                 ContentControl contentControl = frameworkElement as ContentControl;
                 if (contentControl != null)
                 {
-                    contentControl.Margin = new Thickness(contentControl.Margin.Left + OldMoveX, contentControl.Margin.Top + OldMoveY, contentControl.Margin.Right, contentControl.Margin.Bottom);
-                    contentControl.Width = contentControl.Width + OldSizeWidth;
-                    contentControl.Height = contentControl.Height + OldSizeHeight;
+                    contentControl.Margin = new Thickness(contentControl.Margin.Left - OldMoveX, contentControl.Margin.Top - OldMoveY, contentControl.Margin.Right, contentControl.Margin.Bottom);
+                    contentControl.Width = contentControl.Width - OldSizeWidth;
+                    contentControl.Height = contentControl.Height - OldSizeHeight;
                 }
                 // Slot 4 is the angle to restore. Slots 4 and 5 are swapped in the reverse record,
                 // so that step rotates back to the angle in effect before this one.
@@ -67,20 +67,20 @@ namespace RenviRo
                 if (!string.IsNullOrEmpty(OldOperateType))
                 {
                     Grid grid = gridTable as Grid;
-                    // A recorded "addRow" is reverted by deleting the same rows. The type is then
-                    // flipped, so the reverse record re-adds them. Note that the delete helper
-                    // takes count before position, while the add helper takes position before
-                    // count.
+                    // Slots 7 and 8 are the grid row counts before and after the step. A recorded
+                    // "addRow" is reverted by deleting back to the count before, a "deleteRow" by
+                    // adding back up to it; both helpers take the smaller count first. The type is
+                    // then flipped and the counts swapped for the reverse record.
                     if (OldOperateType.Equals("addRow"))
                     {
-                        SetDeleteTableRow(grid, OldOperateCount, OldOperatePosition);
+                        SetDeleteTableRow(grid, OldOperatePosition, OldOperateCount);
                         OldOperateType = "deleteRow";
                     }
                     else if (OldOperateType.Equals("deleteRow"))
                     {
-                        SetAddTableRow(grid, OldOperatePosition, OldOperateCount, 1);
+                        SetAddTableRow(grid, OldOperateCount, OldOperatePosition, 1);
                         // newRow keeps the number of rows just re-added.
-                        newRow = OldOperateCount;
+                        newRow = OldOperatePosition;
                         OldOperateType = "addRow";
                     }
                 }
@@ -92,28 +92,27 @@ namespace RenviRo
                     // becomes a re-add, and the type is flipped for the reverse record.
                     if (OldColOperateType.Equals("addCol"))
                     {
-                        SetDeleteTableCol(grid, OldColOperateCount, OldColOperatePosition);
+                        SetDeleteTableCol(grid, OldColOperatePosition, OldColOperateCount);
                         OldColOperateType = "deleteCol";
                     }
                     else if (OldColOperateType.Equals("deleteCol"))
                     {
-                        SetAddTableCol(grid, OldColOperatePosition, OldColOperateCount, 1);
-                        newCol = OldColOperateCount;
+                        SetAddTableCol(grid, OldColOperateCount, OldColOperatePosition, 1);
+                        newCol = OldColOperatePosition;
                         OldColOperateType = "addCol";
                     }
                 }
-                // The line style is reapplied only when slot 12 differs from slot 13. Both slots
-                // go into the reverse record in the same positions, so the reverse step makes the
-                // same check.
+                // Slot 12 is the line style before the step and slot 13 the one after; the one
+                // before is reapplied only when they differ.
                 if (OldRowCount != OldLineStyle)
                 {
                     //表格线条样式
                     Grid grid = gridTable as Grid;
-                    SetTableLineStyle(grid, OldLineStyle);
+                    SetTableLineStyle(grid, OldRowCount);
                 }
-                // The angles and the row and column operation types are recorded reversed.
-                // Positions, counts and offsets are kept as they are.
-                CommandStack.AddUndoTable(frameworkElement, gridTable, CommandTypes.EditTableProperty, new Object[] { OldMoveX, OldMoveY, OldSizeWidth, OldSizeHeight, OldNowAngle, OldRotateAngle, OldOperateType, OldOperatePosition, OldOperateCount, OldColOperateType, OldColOperatePosition, OldColOperateCount, OldRowCount, OldLineStyle });
+                // The angles, operation types, counts and line styles are recorded reversed and
+                // the offsets negated.
+                CommandStack.AddUndoTable(frameworkElement, gridTable, CommandTypes.EditTableProperty, new Object[] { -OldMoveX, -OldMoveY, -OldSizeWidth, -OldSizeHeight, OldNowAngle, OldRotateAngle, OldOperateType, OldOperateCount, OldOperatePosition, OldColOperateType, OldColOperateCount, OldColOperatePosition, OldLineStyle, OldRowCount });
             }
         }
 
@@ -147,9 +146,9 @@ namespace RenviRo
                     ContentControl contentControl = gridContent.Parent as ContentControl;
                     if (contentControl != null)
                     {
-                        contentControl.Margin = new Thickness(contentControl.Margin.Left + OldMoveX, contentControl.Margin.Top + OldMoveY, contentControl.Margin.Right, contentControl.Margin.Bottom);
-                        contentControl.Width = contentControl.Width + OldSizeWidth;
-                        contentControl.Height = contentControl.Height + OldSizeHeight;
+                        contentControl.Margin = new Thickness(contentControl.Margin.Left - OldMoveX, contentControl.Margin.Top - OldMoveY, contentControl.Margin.Right, contentControl.Margin.Bottom);
+                        contentControl.Width = contentControl.Width - OldSizeWidth;
+                        contentControl.Height = contentControl.Height - OldSizeHeight;
                         // A change of 90 or 270 degrees swaps the width and the height. A change
                         // of 0 or 180 keeps them. Example: going from 0 to 90 gives temp = 90, so
                         // they are swapped. The int cast truncates, so 89.9 counts as 89 and also
@@ -258,9 +257,9 @@ namespace RenviRo
                             contentControl.Tag = barCodeModel;
                         }
                     }
-                    // Both the visibility pair and the alignment pair are swapped, so the reverse
-                    // step restores the state that existed before this call.
-                    CommandStack.AddUndo(frameworkElement, CommandTypes.EditBarCodeProperty, new Object[] { OldMoveX, OldMoveY, OldSizeWidth, OldSizeHeight, OldNowAngle, OldRotateAngle, OldShowText, OldText, ReallyTextAlign, OldTextAlign });
+                    // Both the visibility pair and the alignment pair are swapped and the offsets
+                    // negated, so the reverse step restores the state that existed before this call.
+                    CommandStack.AddUndo(frameworkElement, CommandTypes.EditBarCodeProperty, new Object[] { -OldMoveX, -OldMoveY, -OldSizeWidth, -OldSizeHeight, OldNowAngle, OldRotateAngle, OldShowText, OldText, ReallyTextAlign, OldTextAlign });
                 }
             }
         }

@@ -257,9 +257,8 @@ namespace RenviRo
                     List<RedoCommandInfoModel> listRedo = new List<RedoCommandInfoModel>();
                     if (checkAllList != null && checkAllList.Count > 0) //进行多选设置
                     {
-                        // Every child gets an undo entry, but only selected ones have their
-                        // before-positions recorded. Unselected children are added to the list
-                        // with their default values.
+                        // Only the selected children are moved, and only they are recorded with their
+                        // before-positions.
                         foreach (FrameworkElement item in elementGird.Children)
                         {
                             RedoCommandInfoModel redoCommand = new RedoCommandInfoModel();
@@ -313,8 +312,8 @@ namespace RenviRo
                                     y = dpi.GetMmToPx(px_y);
                                 }
                                 item.Margin = new Thickness(x, y, item.Margin.Right, item.Margin.Bottom);
+                                listRedo.Add(redoCommand);
                             }
-                            listRedo.Add(redoCommand);
                         }
                     }//进行单选设置
                     else if (!string.IsNullOrWhiteSpace(checkControlName))

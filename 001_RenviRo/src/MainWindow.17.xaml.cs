@@ -1,6 +1,10 @@
+using System;
+using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Documents;
 using System.Windows.Media;
+using TorveRex;
 
 namespace RenviRo
 {
@@ -131,7 +135,8 @@ namespace RenviRo
         }
 
         /// <summary>
-        /// 撤销旋转：记录的是旋转前、后角度；横竖互换时外层容器宽高互换
+        /// 撤销旋转：记录的是旋转前、后角度。同 cm_rotate0/90/180/270：条码、直线、形状(转的是 Grid)横竖互换时外层容器宽高互换；
+        /// ContentControl 中的文本按角度把固定的边移到宽(0°、180°)或高(90°、270°)；图片、图标、二维码只转角度
         /// </summary>
         private void RedoRotate(FrameworkElement element, CommandInfo commandInfo)
         {
@@ -139,11 +144,22 @@ namespace RenviRo
             double newAngle = double.Parse(commandInfo.Object[1].ToString());
             element.LayoutTransform = new RotateTransform(oldAngle);
             ContentControl container = element.Parent as ContentControl;
-            if (container != null && ((int)oldAngle % 180 == 90) != ((int)newAngle % 180 == 90))
+            if (element is Grid && container != null && ((int)oldAngle % 180 == 90) != ((int)newAngle % 180 == 90))
             {
                 double width = container.ActualWidth;
                 container.Width = container.ActualHeight;
                 container.Height = width;
+            }
+            ContentControl textContainer = element is RichTextBox && element.Parent is Grid ? ((Grid)element.Parent).Parent as ContentControl : null;
+            if (textContainer != null && (int)oldAngle % 180 == 0 && !double.IsNaN(textContainer.Height))
+            {
+                textContainer.Width = textContainer.Height;
+                textContainer.Height = double.NaN;
+            }
+            else if (textContainer != null && (int)oldAngle % 180 == 90 && !double.IsNaN(textContainer.Width))
+            {
+                textContainer.Height = textContainer.Width;
+                textContainer.Width = double.NaN;
             }
             CommandStack.AddUndo(element, CommandTypes.Rotate, newAngle, oldAngle);
         }
@@ -170,7 +186,8 @@ namespace RenviRo
         }
 
         /// <summary>
-        /// 撤销文本位置和角度：记录的是容器位置变化量、旋转前、后角度和文字是否改变
+        /// 撤销文本位置和角度：记录的是容器位置变化量、旋转前、后角度和文字是否改变；
+        /// 日期改了文字时还记有改前的名称、文字、容器 Tag 和文本框 Tag，一并还原
         /// </summary>
         private void RedoEditRtbProperty(FrameworkElement element, CommandInfo commandInfo)
         {
@@ -184,28 +201,50 @@ namespace RenviRo
                 container.Margin = new Thickness(container.Margin.Left - distanceH, container.Margin.Top - distanceV, container.Margin.Right, container.Margin.Bottom);
             }
             element.LayoutTransform = new RotateTransform(preRotate);
+            RichTextBox richTextBox = element as RichTextBox;
+            if ((bool)commandInfo.Object[4] && commandInfo.Object.Length > 8 && richTextBox != null && container != null)
+            {
+                object[] current = { richTextBox.Name, new TextRange(richTextBox.Document.ContentStart, richTextBox.Document.ContentEnd).Text.TrimEnd('\r', '\n'), container.Tag, richTextBox.Tag };
+                Grid printGrid = GetPrintGrid();
+                richTextBox.Name = commandInfo.Object[5].ToString();
+                printGrid.RegisterName(richTextBox.Name, richTextBox);
+                printGrid.UnregisterName(current[0].ToString());
+                richTextBox.Document = new FlowDocument(new Paragraph(new Run(commandInfo.Object[6].ToString())));
+                container.Tag = commandInfo.Object[7];
+                richTextBox.Tag = commandInfo.Object[8];
+                CommandStack.AddUndo(element, CommandTypes.EditRtbProperty, -distanceH, -distanceV, newRotate, preRotate, true, current[0], current[1], current[2], current[3]);
+                return;
+            }
             CommandStack.AddUndo(element, CommandTypes.EditRtbProperty, -distanceH, -distanceV, newRotate, preRotate, commandInfo.Object[4]);
         }
 
         /// <summary>
-        /// 撤销文字编辑：记录只有文本框，由文本框自身的撤销栈还原；反向记录标为 "redo"，再还原时重做
+        /// 撤销文字编辑：一条记录是一次文字变化(改前、改后的文字)，还原为改前的文字；
+        /// 没有文本框的记录是段落对齐(每个文本框的改前、改后对齐方式，数值同 TextAlignment)
         /// </summary>
         private void RedoRichTextBoxEdit(FrameworkElement element, CommandInfo commandInfo)
         {
             RichTextBox richTextBox = element as RichTextBox;
             if (richTextBox != null)
             {
-                bool isRedo = commandInfo.Object != null && commandInfo.Object.Length > 0 && "redo".Equals(commandInfo.Object[0]);
-                if (isRedo)
+                string oldText = commandInfo.Object[0].ToString();
+                new TextRange(richTextBox.Document.ContentStart, richTextBox.Document.ContentEnd).Text = oldText.EndsWith("\r\n") ? oldText.Substring(0, oldText.Length - 2) : oldText;
+                rtbLastText = new TextRange(richTextBox.Document.ContentStart, richTextBox.Document.ContentEnd).Text;
+                CommandStack.AddUndo(richTextBox, CommandTypes.RichTextBoxEdit, commandInfo.Object[1], oldText);
+            }
+            else if (commandInfo.Object.Length > 0 && commandInfo.Object[0] is List<RedoCommandInfoModel>)
+            {
+                List<RedoCommandInfoModel> reverse = new List<RedoCommandInfoModel>();
+                foreach (RedoCommandInfoModel item in (List<RedoCommandInfoModel>)commandInfo.Object[0])
                 {
-                    richTextBox.Redo();
-                    CommandStack.AddUndo(richTextBox, CommandTypes.RichTextBoxEdit);
+                    RichTextBox alignedBox = GetPrintGrid().FindName(item.ControlName) as RichTextBox;
+                    if (alignedBox != null)
+                    {
+                        alignedBox.Document.TextAlignment = (TextAlignment)Convert.ToInt32(item.OldTextAlignment);
+                        reverse.Add(new RedoCommandInfoModel { ControlName = item.ControlName, OldTextAlignment = item.NewTextAlignment, NewTextAlignment = item.OldTextAlignment });
+                    }
                 }
-                else
-                {
-                    richTextBox.Undo();
-                    CommandStack.AddUndo(richTextBox, CommandTypes.RichTextBoxEdit, "redo");
-                }
+                CommandStack.AddUndo(null, CommandTypes.RichTextBoxEdit, reverse);
             }
         }
     }

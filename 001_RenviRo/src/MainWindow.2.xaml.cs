@@ -841,8 +841,9 @@ namespace RenviRo
                 // itself (isUndo) or by data-row stepping (isDataGrid) are not recorded.
                 if (rtbLastText != textRang.Text.ToString() && !isUndo && !isDataGrid)
                 {
+                    // The entry carries the text before and after this change.
+                    CommandStack.AddUndo(textbox, CommandTypes.RichTextBoxEdit, rtbLastText, textRang.Text.ToString());
                     rtbLastText = textRang.Text.ToString();
-                    CommandStack.AddUndo(textbox, CommandTypes.RichTextBoxEdit);
                 }
             }
         }

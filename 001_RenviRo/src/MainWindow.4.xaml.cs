@@ -712,6 +712,8 @@ namespace RenviRo
                 }
                 // Only the first tab is removed, so the designer expects at most one open label.
                 tabControl_1.Items.RemoveAt(0);
+                CommandStack.UndoStack.Clear();
+                CommandStack.RedoStack.Clear();
             }
             // 110 px is subtracted from the window height for the new-label panel's height.
             double windowHeight = this.ActualHeight - 110;

@@ -166,6 +166,12 @@ namespace RenviRo
             {
                 Global.isEdit = false;
             }
+            if (jsonPageModel != null)
+            {
+                // 打开的标签从头记录撤销
+                CommandStack.UndoStack.Clear();
+                CommandStack.RedoStack.Clear();
+            }
         }
         #endregion
 

@@ -326,8 +326,8 @@ namespace RenviRo {
             if (richTextBox != null) {
                 TextRange range = new TextRange(richTextBox.Document.ContentStart, richTextBox.Document.ContentEnd);
                 if (rtbLastText != range.Text && !isUndo && !isDataGrid) {
+                    CommandStack.AddUndo(richTextBox, CommandTypes.RichTextBoxEdit, rtbLastText, range.Text);
                     rtbLastText = range.Text;
-                    CommandStack.AddUndo(richTextBox, CommandTypes.RichTextBoxEdit, new object[0]);
                 }
                 isDataGrid = false;
             }

@@ -764,6 +764,8 @@ namespace RenviRo
                     {
                         // When the preview text changes, cc must be non-null here. The box is
                         // renamed so its name carries the new date and selection index.
+                        object oldTimeStamp = cc.Tag;
+                        object oldProperty = rtb_temp.Tag;
                         cc.Tag = timeStampModel.TimeStamp;
                         TextPropertyModel tpm = new TextPropertyModel()
                         {
@@ -783,7 +785,7 @@ namespace RenviRo
                         printGrid.RegisterName(strRichTextBox, rtb_temp);
                         printGrid.UnregisterName(timeStampModel.ControlName);
 
-                        CommandStack.AddUndo(rtb_temp, CommandTypes.EditRtbProperty, distanceH, distanceV, pre_rotate, timeStampModel.Rotate, true);
+                        CommandStack.AddUndo(rtb_temp, CommandTypes.EditRtbProperty, distanceH, distanceV, pre_rotate, timeStampModel.Rotate, true, timeStampModel.ControlName, timeStampModel.StrOldPreview, oldTimeStamp, oldProperty);
                     }
 
 
