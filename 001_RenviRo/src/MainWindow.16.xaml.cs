@@ -521,11 +521,15 @@ namespace RenviRo
                         SetTextSaveJson(item, richTextBox, angle, location, metaData);
                         metaData["textInfo"]["isWhiteOnBlack"] = style[3];
                     }
-                    else if (item.Name.StartsWith("cc_outer") || item.Name.StartsWith("cc_icon"))
+                    else if (item.Name.StartsWith("cc_outer"))
                     {
-                        // 边框按 frameId、图标按 facialId 保存其类别，打开时 SetAllImage 还原
-                        Image image = (Image)((ContentControl)item).Content;
-                        metaData[item.Name.StartsWith("cc_outer") ? "frameId" : "facialId"] = item.Name.StartsWith("cc_outer") ? Path.GetFileNameWithoutExtension(image.Tag.ToString()) : image.Tag.ToString();
+                        // 边框按 frameId 保存，打开时 SetAllImage 按边框还原
+                        metaData["frameId"] = Path.GetFileNameWithoutExtension(((Image)((ContentControl)item).Content).Tag.ToString());
+                    }
+                    else if (item.Name.StartsWith("cc_icon"))
+                    {
+                        // 图标的类别(Tag：类别A_类别B)按 facialId 保存，打开时还原为 Tag
+                        metaData["facialId"] = ((Image)((ContentControl)item).Content).Tag.ToString();
                     }
                     foreach (string key in new[] { "x", "y", "width", "height" })
                     {
@@ -779,9 +783,9 @@ namespace RenviRo
                 // 图标、边框(frameId)、图片各按其插入方式生成
                 SetInsertImage(file, model.Type.Equals("facial") ? "icon" : !string.IsNullOrEmpty(model.FrameId) ? "outer" : "insert");
                 Image icon = (GetPrintGrid().FindName(checkControlName) as ContentControl)?.Content as Image;
-                if (icon != null && model.Type.Equals("facial"))
+                if (model.Type.Equals("facial") && icon != null)
                 {
-                    // 图标的类别(插入图标时的 Tag：类别A_类别B)
+                    // 图标的类别(插入图标时的 Tag：类别A_类别B)；没有类别的旧文件为空类别
                     icon.Tag = model.FacialId != null && model.FacialId.Contains("_") ? model.FacialId : "_";
                 }
             }

@@ -117,11 +117,12 @@ namespace RenviRo
             }
             if (jdmList != null && jdmList.Count > 0)
             {
+                Grid elementGrid = GetPrintGrid();
                 foreach (var item in jdmList)
                 {
                     // 只放置本次生成的元素，并按保存的层次(index)排列
                     checkControlName = "";
-                    int childCount = GetPrintGrid().Children.Count;
+                    int childCount = elementGrid.Children.Count;
                     //文字
                     if (item.Type.Equals("text") || item.Type.Equals("timeStamp"))
                     {
@@ -156,9 +157,9 @@ namespace RenviRo
                     {
                         SetShape(item, isParse, pageMargins);
                     }
-                    if (GetPrintGrid().Children.Count > childCount)
+                    if (elementGrid.Children.Count > childCount)
                     {
-                        Panel.SetZIndex(GetPrintGrid().Children[childCount], item.Index);
+                        Panel.SetZIndex(elementGrid.Children[childCount], item.Index);
                     }
                 }
             }

@@ -475,10 +475,10 @@ namespace RenviRo
                 {
                     foreach (string imName in checkAllList)
                     {
-                        ContentControl cc = printGrid.FindName(imName) as ContentControl;
-                        if (cc != null && cc.Name.Contains("dp") && cc.Content is Grid)
+                        FrameworkElement element = printGrid.FindName(imName) as FrameworkElement;
+                        if (element != null)
                         {
-                            rtbList.Add(((Grid)cc.Content).Children[0] as RichTextBox);
+                            rtbList.Add(GetTextBox(element));
                         }
                     }
                 }

@@ -51,9 +51,7 @@ namespace RenviRo.Tools
             document.PrinterSettings.PrinterName = DriverName;
             document.DefaultPageSettings.Landscape = false;
             // 纸张尺寸以百分之一英寸计
-            double widthMm = Global.printerInfoModel.PaperWidth;
-            double heightMm = Global.printerInfoModel.PaperHeight;
-            document.DefaultPageSettings.PaperSize = new PaperSize("Label", (int)Math.Round(widthMm / 0.254), (int)Math.Round(heightMm / 0.254));
+            document.DefaultPageSettings.PaperSize = new PaperSize("Label", (int)Math.Round(Global.printerInfoModel.PaperWidth / 0.254), (int)Math.Round(Global.printerInfoModel.PaperHeight / 0.254));
             document.DefaultPageSettings.Margins = new Margins(0, 0, 0, 0);
             document.PrintPage += (sender, e) =>
             {
