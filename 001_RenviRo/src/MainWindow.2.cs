@@ -904,6 +904,7 @@ namespace RenviRo
                         // file is decoded.
                         bitmap.CreateOptions = BitmapCreateOptions.IgnoreColorProfile;
                         bitmap.UriSource = new Uri(filePath);
+                        bitmap.CacheOption = BitmapCacheOption.OnLoad;
                         bitmap.EndInit();
                     }
                     else

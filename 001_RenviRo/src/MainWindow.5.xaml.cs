@@ -243,18 +243,19 @@ namespace RenviRo
                 if (jsonPageModel.LableDirection == "vertical")
                 {
                     double templeWidth = dpi.GetPxToMm(jsonPageModel.Width);
-                    int tempWidth = Convert.ToInt32(templeWidth);
+                    double tempWidth = Math.Round(templeWidth, 1);
                     cb_lableWidth.SelectedValue = tempWidth + "mm";
                 }
                 else if (jsonPageModel.LableDirection == "horizontal")
                 {
                     double templeWidth = dpi.GetPxToMm(jsonPageModel.Height);
-                    int tempWidth = Convert.ToInt32(templeWidth);
+                    double tempWidth = Math.Round(templeWidth, 1);
                     cb_lableWidth.SelectedValue = tempWidth + "mm";
                 }
 
                 PaperMarginsHelper paperMargins = new PaperMarginsHelper();
                 PaperMargin = paperMargins.GetPaperMargin(cb_lableWidth.SelectedValue.ToString(), HEP);
+                pageWidth = double.Parse(cb_lableWidth.SelectedValue.ToString().Split('m')[0]);
                 g_Left.Visibility = Visibility.Visible;
                 g_Center.Visibility = Visibility.Visible;
                 Grid.SetColumnSpan(g_Right, 1);
@@ -368,6 +369,7 @@ namespace RenviRo
                 catch (Exception)
                 {
                 }
+                Panel.SetZIndex(img, -100);
                 printConter.Children.Add(img);
             }
             else if (!string.IsNullOrWhiteSpace(jsonPageModel.ImgUrl))
@@ -389,6 +391,7 @@ namespace RenviRo
                     var exceptionMsg = ExceptionClass.GetExceptionMsg(ex, "数据异常\r\n");
                     ExceptionClass.WriteException(exceptionMsg);
                 }
+                Panel.SetZIndex(img, -100);
                 printConter.Children.Add(img);
             }
             #endregion

@@ -199,6 +199,7 @@ namespace RenviRo {
                 gridBorder.Children.Add(tabBorder);
                 gridBorder.RegisterName("tabBorder" + suffix, tabBorder);
                 getCerateTable(tabMainGrid, insertTableModel.Rows, insertTableModel.Col);
+                SetTableLineStyle(tabMainGrid, insertTableModel.LineStyle);
                 checkControlName = tableControl.Name;
                 Selector.SetIsSelected(tableControl, true);
                 SetAlignIsEnabled();

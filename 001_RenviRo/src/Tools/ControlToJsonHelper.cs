@@ -307,6 +307,7 @@ namespace RenviRo.Tools
                                             fontSize = Double.Parse(tPM.FontSize);
                                         }
                                     }
+                                    barTextCode = System.Web.HttpUtility.JavaScriptStringEncode(barTextCode);
                                     string[] ctrlArray = img.Name.Split('_');
                                     if (ctrlArray[0].Equals("bar"))//条形码
                                     {
