@@ -89,7 +89,8 @@ namespace RenviRo
                 double height = double.Parse(LableLenth.Value.ToString());
 
                 DPI dPI = new DPI();
-                double heightPx = dPI.GetMmToPx(height);
+                // 长度含两端的空白(Grid_SizeChanged 按预览写入)，标签本身的最小长度除去空白
+                double heightPx = dPI.GetMmToPx(height) - dBlankPX * 2;
                 double widthPx = dPI.GetMmToPx(width);
 
                 Grid topGrid = grid.Parent as Grid;

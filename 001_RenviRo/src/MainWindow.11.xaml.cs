@@ -47,7 +47,7 @@ namespace RenviRo
 					// The container is looked up by checkControlName, not taken from the text
 					// box's parents, so its offset and Tag come from whichever element
 					// checkControlName currently names.
-					ContentControl contentControl = printGrid.FindName(checkControlName) as ContentControl;
+					FrameworkElement contentControl = printGrid.FindName(checkControlName) as FrameworkElement;
 					System.Windows.Point P2 = contentControl.TranslatePoint(new System.Windows.Point(), printGrid);
 					TextPropertyModel textPropertyModel = richTextBox.Tag as TextPropertyModel;
 					RotateTransform transform = richTextBox.LayoutTransform as RotateTransform;

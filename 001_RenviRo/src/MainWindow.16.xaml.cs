@@ -78,7 +78,7 @@ namespace RenviRo
         #region 按键
         /// <summary>
         /// Shift 按住时表格单元格按范围选择；Ctrl+C / Ctrl+X / Ctrl+V 和 Del 走复制、剪切、粘贴、删除的键盘路径
-        /// (文本框有焦点时这些路径让文本框自己处理，所以事件不标记为已处理)
+        /// (文本框里选了文字时复制、剪切留给文本框，否则按键标记为已处理)
         /// </summary>
         private void Window_PreviewKeyDown(object sender, KeyEventArgs e)
         {
@@ -97,6 +97,12 @@ namespace RenviRo
             }
             else if (Keyboard.Modifiers == ModifierKeys.Control && (e.Key == Key.C || e.Key == Key.X || e.Key == Key.V))
             {
+                // 文本框里选了文字时复制、剪切的是文字，由文本框自己处理
+                RichTextBox focusedText = e.OriginalSource as RichTextBox;
+                if (e.Key != Key.V && focusedText != null && !string.IsNullOrWhiteSpace(focusedText.Selection.Text))
+                {
+                    return;
+                }
                 isKeyboard = true;
                 if (e.Key == Key.C)
                 {
@@ -104,13 +110,15 @@ namespace RenviRo
                 }
                 else if (e.Key == Key.X)
                 {
-                    btn_Cut_Click(null, null);
+                    btn_Cut_Click(sender, e);
                 }
                 else
                 {
                     cm_Paste_Click(null, null);
                 }
                 isKeyboard = false;
+                // 已复制、剪切了元素，文本框自己的复制、剪切不再执行
+                e.Handled = e.Key != Key.V;
             }
         }
 
@@ -148,11 +156,27 @@ namespace RenviRo
 
         #region 文本框
         /// <summary>
-        /// 插入文本：在标签左上角插入一个空文本框，获得焦点后直接输入
+        /// 插入文本：在标签左上角插入一个空文本框(同打开文件的文本)，获得焦点后直接输入；
+        /// 非热敏的文本随输入变宽，热敏的文本宽同标签
         /// </summary>
         private void btn_InsertText_Click(object sender, RoutedEventArgs e)
         {
-            SetWord("", "", PaperMargin + 5, PaperMargin + 5, true);
+            Grid printGrid = GetPrintGrid();
+            if (printGrid == null)
+            {
+                return;
+            }
+            GetClearSelect(printGrid);
+            JsonDemoModel model = new JsonDemoModel { TextContent = "", FontSize = Convert.ToDouble(cb_FontSize.Text), FontName = cb_FontFamily.SelectedValue.ToString(), Left = dBlankPX + 15, Top = PaperMargin + 10, Rotate = isHorizontal ? 0 : 90 };
+            model.Width = Global.printerInfoModel.supportHeatSensitive ? printGrid.ActualWidth - 30 : 0;
+            SetWord(model, "text", false, PaperMargin);
+            // 新文本即当前选中的文本
+            ContentControl text = printGrid.Children.OfType<ContentControl>().Last();
+            Selector.SetIsSelected(text, true);
+            checkControlName = text.Name;
+            checkRichTextBoxName = ((Grid)text.Content).Children.OfType<RichTextBox>().First().Name;
+            isNewWord = true;
+            Global.isEdit = true;
         }
 
         /// <summary>

@@ -548,6 +548,21 @@ namespace RenviRo
             Visual source = e.OriginalSource as Visual;
             if (printGrid != null && e.OriginalSource != printGrid && (source == null || printGrid.IsAncestorOf(source)))
             {
+                // 右键同左键一样选中其下的元素(已选中的保持)，菜单各项作用于它
+                Visual hit = printGrid.InputHitTest(e.GetPosition(printGrid)) as Visual;
+                FrameworkElement element = hit == null ? null : printGrid.Children.OfType<FrameworkElement>().FirstOrDefault(c => c == hit || c.IsAncestorOf(hit));
+                if (element != null && element.Name != checkControlName && (checkAllList == null || !checkAllList.Contains(element.Name)))
+                {
+                    GetClearSelect(printGrid);
+                    if (element is DockPanel)
+                    {
+                        GridWords_MouseLeftButtonDown(element, e);
+                    }
+                    else if (element is ContentControl)
+                    {
+                        ContentControl_PreviewMouseLeftButtonDown(element, e);
+                    }
+                }
                 SetContextMenuIsEnable();
                 return;
             }
