@@ -62,6 +62,23 @@ namespace RenviRo
         /// 用于Redo实现历史记录的堆栈
         /// </summary>
         static public Stack RedoStack;
+
+        /// <summary>
+        /// 撤销、重做还原期间为 true：还原时压入的反向记录不清空重做栈
+        /// </summary>
+        static public bool IsRestoring;
+
+        /// <summary>
+        /// 压入撤销栈；用户的新操作清空重做栈
+        /// </summary>
+        private static void PushUndo(CommandInfo info)
+        {
+            if (!IsRestoring)
+            {
+                RedoStack.Clear();
+            }
+            UndoStack.Push(info);
+        }
         /// <summary>
         /// 静态构造函数， 初始化堆栈
         /// </summary>
@@ -77,14 +94,13 @@ namespace RenviRo
         /// </summary>
         public static void AddUndo(FrameworkElement felement, CommandTypes commandType, params object[] obj)
         {
-            // Pushes only onto UndoStack and leaves RedoStack untouched. The stacks are
-            // non-generic, so readers must cast each entry back to CommandInfo.
+            // The stacks are non-generic, so readers must cast each entry back to CommandInfo.
             CommandInfo info = new CommandInfo();
             info.Felement = felement;
             info.CommandType = commandType;
             // obj is an empty array when no values are passed, so code reading Object must check its length.
             info.Object = obj;
-            UndoStack.Push(info);
+            PushUndo(info);
         }
 
         /// <summary>
@@ -99,7 +115,7 @@ namespace RenviRo
             info.gridTable = gridTable;
             info.CommandType = commandType;
             info.Object = obj;
-            UndoStack.Push(info);
+            PushUndo(info);
         }
 
         /// <summary>
@@ -142,7 +158,7 @@ namespace RenviRo
             info.oldDt = oldDt;
             info.newDt = newDt;
             info.Object = obj;
-            UndoStack.Push(info);
+            PushUndo(info);
         }
 
         /// <summary>

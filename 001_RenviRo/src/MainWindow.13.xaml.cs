@@ -78,7 +78,7 @@ namespace RenviRo
                     }
                     else if (OldOperateType.Equals("deleteRow"))
                     {
-                        SetAddTableRow(grid, OldOperateCount, OldOperatePosition, 1);
+                        SetAddTableRow(grid, OldOperateCount, OldOperatePosition, Convert.ToInt32(contentControl.Tag));
                         // newRow keeps the number of rows just re-added.
                         newRow = OldOperatePosition;
                         OldOperateType = "addRow";
@@ -97,7 +97,7 @@ namespace RenviRo
                     }
                     else if (OldColOperateType.Equals("deleteCol"))
                     {
-                        SetAddTableCol(grid, OldColOperateCount, OldColOperatePosition, 1);
+                        SetAddTableCol(grid, OldColOperateCount, OldColOperatePosition, Convert.ToInt32(contentControl.Tag));
                         newCol = OldColOperatePosition;
                         OldColOperateType = "addCol";
                     }
@@ -109,6 +109,7 @@ namespace RenviRo
                     //表格线条样式
                     Grid grid = gridTable as Grid;
                     SetTableLineStyle(grid, OldRowCount);
+                    contentControl.Tag = OldRowCount;
                 }
                 // The angles, operation types, counts and line styles are recorded reversed and
                 // the offsets negated.

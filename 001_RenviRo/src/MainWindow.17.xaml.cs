@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
@@ -61,6 +62,7 @@ namespace RenviRo
         private void RestoreCommand(CommandInfo commandInfo)
         {
             isUndo = true;
+            CommandStack.IsRestoring = true;
             try
             {
                 FrameworkElement element = commandInfo.Felement;
@@ -89,6 +91,7 @@ namespace RenviRo
             finally
             {
                 isUndo = false;
+                CommandStack.IsRestoring = false;
             }
         }
 
@@ -118,6 +121,15 @@ namespace RenviRo
                 if (printGrid.FindName(element.Name) == null)
                 {
                     printGrid.RegisterName(element.Name, element);
+                }
+                // 删除表格时注销了单元格和分隔线的名称，随表格重新注册
+                Grid tabMainGrid = ((element as ContentControl)?.Content as Grid)?.Children.OfType<Grid>().FirstOrDefault();
+                if (element.Name.Contains("cc_table") && tabMainGrid != null)
+                {
+                    foreach (FrameworkElement part in tabMainGrid.Children.OfType<FrameworkElement>().Where(c => (c is RichTextBox || c is GridSplitter) && tabMainGrid.FindName(c.Name) == null))
+                    {
+                        tabMainGrid.RegisterName(part.Name, part);
+                    }
                 }
                 CommandStack.AddUndo(element, CommandTypes.Add);
             }

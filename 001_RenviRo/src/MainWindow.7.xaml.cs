@@ -364,8 +364,8 @@ namespace RenviRo
                                 {
                                     cc.Margin = new Thickness(lineModel.Hlength, lineModel.Vlength, cc.Margin.Right, cc.Margin.Bottom);
                                 }
-                                Wlength = (lineModel.Wlength - cc.Width);
-                                Elength = (lineModel.Elength - cc.Height);
+                                Wlength = -cc.Width;
+                                Elength = -cc.Height;
                                 cc.Height = lineModel.Elength;
                                 cc.Width = lineModel.Wlength;
                                 RotateTransform rotateTransform = new RotateTransform(lineModel.Rotate);
@@ -391,6 +391,9 @@ namespace RenviRo
                                     }
                                 }
 
+                                // 大小的变化量按交换宽高之后的大小计
+                                Wlength += cc.Width;
+                                Elength += cc.Height;
                                 // The undo target here is the inner grid, because that is where
                                 // the rotation is applied.
                                 CommandStack.AddUndo(grid2, CommandTypes.EditImageProperty, Hlength, Vlength, Wlength, Elength, Rotate, lineModel.Rotate);

@@ -351,6 +351,7 @@ namespace RenviRo {
             }
             checkRichTextBoxName = richTextBox.Name;
             TextRange range = new TextRange(richTextBox.Document.ContentStart, richTextBox.Document.ContentEnd);
+            rtbLastText = range.Text;
             TextPropertyModel textProperty = richTextBox.Tag as TextPropertyModel;
             if (string.IsNullOrWhiteSpace(richTextBox.Selection.Text) && string.IsNullOrWhiteSpace(range.Text)) {
                 richTextBox.FontSize = Math.Floor(richTextBox.ActualHeight / 96d * 72d);

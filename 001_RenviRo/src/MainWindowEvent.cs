@@ -315,8 +315,8 @@ namespace RenviRo
                                     move_ccShape.Margin = new Thickness(shapeModel.Hlength, shapeModel.Vlength, move_ccShape.Margin.Right, move_ccShape.Margin.Bottom);
                                 }
                                 #region 适应布局
-                                distanceW = shapeModel.Wlength - move_ccShape.Width;
-                                distanceE = shapeModel.Elength - move_ccShape.Height;
+                                distanceW = -move_ccShape.Width;
+                                distanceE = -move_ccShape.Height;
                                 move_ccShape.Height = shapeModel.Elength;
                                 move_ccShape.Width = shapeModel.Wlength;
                                 RotateTransform rt1 = new RotateTransform(shapeModel.Rotate);
@@ -342,6 +342,9 @@ namespace RenviRo
                                     }
                                 }
 
+                                // 大小的变化量按交换宽高之后的大小计
+                                distanceW += move_ccShape.Width;
+                                distanceE += move_ccShape.Height;
                                 // The undo entry records deltas rather than absolute values, plus
                                 // the old and new angles. It is taken against the inner grid, not
                                 // the container, so undo must apply it to the grid's parent.
