@@ -565,7 +565,7 @@ namespace RenviRo
             if (model.controlName != null)
             {
                 var arr = model.controlName.Split('_');
-                strKey = arr[1];
+                strKey = arr[arr.Length - 1];
                 imageName = model.controlName;
             }
             else
@@ -640,7 +640,7 @@ namespace RenviRo
             if (model.controlName != null)
             {
                 var arr = model.controlName.Split('_');
-                strKey = arr[1];
+                strKey = arr[arr.Length - 1];
                 imageName = model.controlName;
             }
             else

@@ -361,7 +361,7 @@ namespace RenviRo
                 else if (item.Name.StartsWith("cc_bar"))
                 {
                     Image barImage = ((Grid)((ContentControl)item).Content).Children.OfType<Image>().First();
-                    controlDic[barImage.Name] = barImage.Tag.ToString();
+                    controlDic[barImage.Name] = (item.Tag as BarCodeModel)?.Content ?? "";
                 }
             }
             if (controlDic.Count == 0)
