@@ -66,9 +66,9 @@ namespace RenviRo
 				}
 
 
-				// Only printer numbers that contain "M002" get the serial number and MAC lookup
-				// done over the serial port.
-				if (Global.printerInfoModel.checkPrinterNum.Contains("M002"))
+				// 串口打印机(驱动打印机 QY-M3、QY-D68、QY-M210 以外)按型号编号找到其串口、序列号和 MAC
+				string checkPrinterName = Global.printerInfoModel.checkPrinterName;
+				if (!checkPrinterName.Equals("QY-M3") && !checkPrinterName.Equals("QY-D68") && !checkPrinterName.Equals("QY-M210"))
 				{
 					var helper = new SerialPortHelper();
 					//检查打印机序列号
@@ -308,6 +308,8 @@ namespace RenviRo
 
 				if (printerModel.PrinterRange.Equals("current"))
 				{
+					// 只打当前记录：没有分批任务重复份数，按份数打印
+					printerModel.AutoPage = false;
 					GetPrinterMethod(printGrid, printerName, pageOrientation, myPrinterModel);
 				}
 				else

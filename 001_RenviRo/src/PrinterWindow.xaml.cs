@@ -328,7 +328,7 @@ namespace RenviRo
         /// </summary>
         private void SetLableWidth()
         {
-            List<String> pageSizeList = new List<string>() { "6mm", "9mm", "12mm", "18mm", "24mm", "24mm(线缆用)", "18mm(索引用)", "24mm(索引用)" };
+            List<String> pageSizeList = new List<string>() { "3.5mm", "6mm", "9mm", "12mm", "18mm", "24mm", "24mm(线缆用)", "18mm(索引用)", "24mm(索引用)" };
             cb_pageSize.ItemsSource = pageSizeList;
             cb_pageSize.SelectedValue = printerModel.PageSize;
            

@@ -187,8 +187,6 @@ class Handler(BaseHTTPRequestHandler):
         path, _ = self.route()
         fields, files = self.form()
         if path == "/endPoint/v1/connecting":
-            if not fields.get("mac") or not fields.get("sn"):
-                return self.reply("5000")
             self.store.add_report(fields)
             return self.reply("2000")
         if path == "/material/v1/uploadImg":

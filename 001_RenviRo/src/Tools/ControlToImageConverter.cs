@@ -70,7 +70,10 @@ namespace RenviRo.Tools
                 {
                     context.DrawRectangle(Brushes.White, null, rect);
                 }
-                context.DrawRectangle(new VisualBrush(element) { Stretch = Stretch.Fill, ViewboxUnits = BrushMappingMode.Absolute, Viewbox = new Rect(size) }, null, rect);
+                // 画刷按控件已生效的变换(排版后的 RenderTransform，如打印时的 SetMatrix)取景，取到的总是整个控件
+                Transform applied = VisualTreeHelper.GetTransform(element);
+                Rect viewbox = applied == null ? new Rect(size) : applied.TransformBounds(new Rect(size));
+                context.DrawRectangle(new VisualBrush(element) { Stretch = Stretch.Fill, ViewboxUnits = BrushMappingMode.Absolute, Viewbox = viewbox }, null, rect);
             }
             RenderTargetBitmap bitmap = new RenderTargetBitmap(System.Math.Max(1, width), System.Math.Max(1, height), 96, 96, PixelFormats.Pbgra32);
             bitmap.Render(visual);

@@ -41,7 +41,7 @@ namespace RenviRo.Tools
         }
 
         /// <summary>
-        /// 标签按 scale 倍截图后送打印机：纸张为标签自身尺寸(宽 PaperWidth × 高 PaperHeight，毫米)、纵向、无边距
+        /// 标签按 scale 倍截图后送打印机：纸张为标签自身尺寸(宽 PaperWidth × 高 PaperHeight，毫米；打印方向 1、2 转了 90° 时宽高互换)、纵向、无边距
         /// </summary>
         protected void Print(Grid printGrid, PrinterModel printerModel, double scale)
         {
@@ -50,8 +50,11 @@ namespace RenviRo.Tools
             PrintDocument document = new PrintDocument();
             document.PrinterSettings.PrinterName = DriverName;
             document.DefaultPageSettings.Landscape = false;
+            bool turned = Global.printerInfoModel.PrintDirection == 1 || Global.printerInfoModel.PrintDirection == 2;
+            double pageWidth = turned ? Global.printerInfoModel.PaperHeight : Global.printerInfoModel.PaperWidth;
+            double pageHeight = turned ? Global.printerInfoModel.PaperWidth : Global.printerInfoModel.PaperHeight;
             // 纸张尺寸以百分之一英寸计
-            document.DefaultPageSettings.PaperSize = new PaperSize("Label", (int)Math.Round(Global.printerInfoModel.PaperWidth / 0.254), (int)Math.Round(Global.printerInfoModel.PaperHeight / 0.254));
+            document.DefaultPageSettings.PaperSize = new PaperSize("Label", (int)Math.Round(pageWidth / 0.254), (int)Math.Round(pageHeight / 0.254));
             document.DefaultPageSettings.Margins = new Margins(0, 0, 0, 0);
             document.PrintPage += (sender, e) =>
             {
