@@ -53,6 +53,8 @@ namespace RenviRo {
             cb_type.SelectedIndex = barModel.BarType;
             if (barModel.BarType.Equals(6)) {
                 grid_Code.Visibility = Visibility.Visible;
+                // 起止码(A-D)取保存的
+                cb_StarOrEndCode.SelectedIndex = Math.Max(0, "ABCD".IndexOf(barModel.StarCode ?? "A"));
             } else {
                 grid_Code.Visibility = Visibility.Collapsed;
             }

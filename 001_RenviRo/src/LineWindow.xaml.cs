@@ -94,8 +94,7 @@ namespace RenviRo
             }
             // The two checkboxes act as radio buttons: "0" means solid and "1" means dotted.
             lineModel.LineType = cb_line.IsChecked == true ? "0" : "1";
-            // Value.Value throws if the box is null. The parameterless constructor sets no value,
-            // so a new line must have an interval entered first.
+            // The boxes start with values from the XAML, so a new line reads them too.
             lineModel.DotLineInterval = txt_dotLineInterval.Value.Value;
             if (rb_0.IsChecked == true)
                 lineModel.Rotate = 0;
@@ -106,8 +105,6 @@ namespace RenviRo
             else if (rb_270.IsChecked == true)
                 lineModel.Rotate = 270;
             DPI dpi = new DPI();
-            // Value.Value on the position boxes throws for a new line, because those boxes are
-            // never filled when the tab is hidden.
             lineModel.Elength = dpi.GetMmToPx(wz_height.Value.Value);
             lineModel.Wlength = dpi.GetMmToPx(wz_width.Value.Value);
             if (lineModel.isHorizontal)

@@ -193,6 +193,12 @@ namespace RenviRo
                         GetTableCopy(tableControl);
                         return;
                     }
+                    // 直线、形状的菜单挂在容器内没有文本框的 Grid 上(圆形挂在其中的椭圆上)：同工具栏一样复制其容器
+                    Grid targetGrid = target is System.Windows.Shapes.Ellipse ? ((FrameworkElement)target).Parent as Grid : target as Grid;
+                    if (targetGrid != null && targetGrid.Parent is ContentControl && !targetGrid.Children.OfType<RichTextBox>().Any())
+                    {
+                        target = (ContentControl)targetGrid.Parent;
+                    }
                     bool isCut = false;
                     // Cut is recognised by the menu header text, so renaming that menu item turns
                     // cut into a plain copy.

@@ -91,7 +91,9 @@ namespace RenviRo
                                 RichTextBox rtb = dp.Children[0] as RichTextBox;
                                 if (rtb != null)
                                 {
-                                    rtb.Background = System.Windows.Media.Brushes.Transparent;
+                                    // 反白的文本保持黑底
+                                    if (rtb.Background.ToString() != System.Windows.Media.Brushes.Black.ToString())
+                                        rtb.Background = System.Windows.Media.Brushes.Transparent;
                                     btn_Print.Focus();
                                 }
 

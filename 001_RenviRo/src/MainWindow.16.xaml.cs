@@ -891,7 +891,6 @@ namespace RenviRo
                     cell.FontFamily = new FontFamily(cellModel.FontName);
                 }
                 cell.Document = new FlowDocument(new Paragraph(new Run(cellModel.TextContent ?? ""))) { LineHeight = 1, PagePadding = new Thickness(0) };
-                cell.Document.MouseLeftButtonDown += TabDocument_MouseLeftButtonDown;
                 TextAlignment alignment;
                 if (Enum.TryParse(cellModel.FontAlign, out alignment))
                 {

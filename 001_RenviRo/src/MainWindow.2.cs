@@ -235,11 +235,10 @@ namespace RenviRo
                                             }
                                             else
                                             {
-                                                // Other boxes are compared by reference with
-                                                // Brushes.Transparent, so only the shared instance
-                                                // counts as not inverted. Any other brush is treated
-                                                // as inverted and is reset to transparent.
-                                                if (rt.Background == Brushes.Transparent)
+                                                // Other boxes count as inverted only on a black
+                                                // background (a selected one is white); an inverted
+                                                // one is reset to transparent.
+                                                if (rt.Background.ToString() != Brushes.Black.ToString())
                                                 {
                                                     old = "Transparent";
                                                     newStr = "Black";
@@ -489,7 +488,7 @@ namespace RenviRo
                                 }
                                 else
                                 {
-                                    if (rt.Background == Brushes.Transparent)
+                                    if (rt.Background.ToString() != Brushes.Black.ToString())
                                     {
                                         old = "Transparent";
                                         newStr = "Black";

@@ -600,7 +600,8 @@ namespace RenviRo
                     if (richTextBox != null)
                     {
                         gridWords.Background = GenerateRightObliqueLineBrush();
-                        richTextBox.Background = Brushes.White;
+                        if (richTextBox.Background.ToString() != Brushes.Black.ToString())
+                            richTextBox.Background = Brushes.White;
                     }
                     // The clicked panel becomes the current selection. Any multi-select list is
                     // dropped, so a later operation acts on this element only.
@@ -760,7 +761,8 @@ namespace RenviRo
                     if (dockPanel.Name != checkControlName)
                     {
                         dockPanel.Background = Brushes.Transparent;
-                        myRichTextBox.Background = Brushes.Transparent;
+                        if (myRichTextBox.Background.ToString() != Brushes.Black.ToString())
+                            myRichTextBox.Background = Brushes.Transparent;
                     }
                 }
             }

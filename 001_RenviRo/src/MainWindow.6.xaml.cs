@@ -76,7 +76,7 @@ namespace RenviRo
                 for (int j = newCol - 1; j > oldCol - 1; j--)
                 {
                     //生成行
-                    for (int i = 0; i < newRow; i++)
+                    for (int i = 0; i < tabMainGrid.RowDefinitions.Count; i++)
                     {
                         // One splitter per odd column, placed in row 0 with a row span of 500 so
                         // it runs the full height of the table without being rebuilt when rows are
@@ -134,7 +134,7 @@ namespace RenviRo
                                 PagePadding = new Thickness(0),//去掉文本边距
                             };
                             
-                            rtb_Context.Document.MouseLeftButtonDown += TabDocument_MouseLeftButtonDown;
+                            rtb_Context.PreviewMouseLeftButtonDown += TabDocument_MouseLeftButtonDown;
 
                             rtb_Context.ContextMenu = (ContextMenu)this.FindResource("TabMenu");
 
@@ -213,9 +213,9 @@ namespace RenviRo
                             }
                         }
                         #region 删除行
-                        // newRow counts row definitions, cells and gaps together, so one table row
-                        // is 2.
-                        newRow -= 2;
+                        // newRow counts row definitions, cells and gaps together: the table's own,
+                        // now one table row (2) fewer.
+                        newRow = currentGrid.RowDefinitions.Count;
                         for (int i = 0; i < currentGrid.Children.Count; i++)
                         {
                             int currentRow = Grid.GetRow(currentGrid.Children[i]);
@@ -447,9 +447,9 @@ namespace RenviRo
                             }
                         }
                         #region 删除列
-                        // newCol counts content columns and gap columns together, so one table
-                        // column is 2.
-                        newCol -= 2;
+                        // newCol counts content columns and gap columns together: the table's own,
+                        // now one table column (2) fewer.
+                        newCol = currentGrid.ColumnDefinitions.Count;
                         for (int i = 0; i < currentGrid.Children.Count; i++)
                         {
                             int currentCol = Grid.GetColumn(currentGrid.Children[i]);

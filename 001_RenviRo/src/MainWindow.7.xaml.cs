@@ -29,7 +29,7 @@ namespace RenviRo
             Global.isEdit = true;
             if (insertIconModel != null)
             {
-                BitmapImage bi = insertIconModel.ImageBase.Source as BitmapImage;
+                BitmapSource bi = insertIconModel.ImageBase.Source as BitmapSource;
                 Grid grid = GetPrintGrid();
                 if (grid != null)
                 {

@@ -23,7 +23,8 @@ namespace RenviRo {
                 DockPanel dockPanel = richTextBox.Parent as DockPanel;
                 if (dockPanel != null) {
                     dockPanel.Background = GenerateRightObliqueLineBrush();
-                    richTextBox.Background = Brushes.White;
+                    if (richTextBox.Background.ToString() != Brushes.Black.ToString())
+                        richTextBox.Background = Brushes.White;
                 }
             }
         }
@@ -292,7 +293,7 @@ namespace RenviRo {
                                 VerticalContentAlignment = VerticalAlignment.Center
                             };
                             cell.Document = new FlowDocument { LineHeight = 1d, PagePadding = new Thickness(0d) };
-                            cell.Document.MouseLeftButtonDown += new MouseButtonEventHandler(TabDocument_MouseLeftButtonDown);
+                            cell.PreviewMouseLeftButtonDown += new MouseButtonEventHandler(TabDocument_MouseLeftButtonDown);
                             cell.GotFocus += new RoutedEventHandler(TabRichTextBox_GotFocus);
                             cell.TextChanged += new TextChangedEventHandler(TabRichTextBox_TextChanged);
                             cell.ContextMenu = (ContextMenu)this.FindResource("TabMenu");
@@ -365,8 +366,8 @@ namespace RenviRo {
         }
 
         private void TabDocument_MouseLeftButtonDown(object sender, MouseButtonEventArgs e) {
-            FlowDocument document = sender as FlowDocument;
-            RichTextBox clickedCell = document.Parent as RichTextBox;
+            // 单元格的文档不接收输入(IsDocumentEnabled 未设)，点击在单元格上预览
+            RichTextBox clickedCell = sender as RichTextBox;
             Grid tabMainGrid = clickedCell.Parent as Grid;
             if (isShift) {
                 if (string.IsNullOrEmpty(isFirstPoint)) {
@@ -441,8 +442,6 @@ namespace RenviRo {
         }
 
         private void tab_insert_row_Click(object sender, RoutedEventArgs e) {
-            oldRows = newRow;
-            newRow += 2;
             MenuItem menuItem = e.Source as MenuItem;
             UIElement target = ((menuItem.Parent as MenuItem).Parent as ContextMenu).PlacementTarget;
             RichTextBox richTextBox = target as RichTextBox;
@@ -451,6 +450,9 @@ namespace RenviRo {
                 if (tabMainGrid != null) {
                     Grid gridBorder = tabMainGrid.Parent as Grid;
                     ContentControl tableControl = gridBorder.Parent as ContentControl;
+                    // 行数取这张表格自己的
+                    oldRows = tabMainGrid.RowDefinitions.Count;
+                    newRow = oldRows + 2;
                     SetAddTableRow(tabMainGrid, oldRows, newRow, Convert.ToInt32(tableControl.Tag.ToString()));
                     CommandStack.AddUndoTable(tableControl, tabMainGrid, CommandTypes.EditTableProperty, new object[] { 0, 0, 0, 0, 0, 0, "addRow", oldRows, newRow, "", 0, 0, 1, 1 });
                 }
@@ -480,7 +482,7 @@ namespace RenviRo {
                 }
             }
             for (int rowIndex = newRow - 1; rowIndex > oldRows - 1; rowIndex--) {
-                for (int colIndex = 0; colIndex < newCol; colIndex++) {
+                for (int colIndex = 0; colIndex < tabMainGrid.ColumnDefinitions.Count; colIndex++) {
                     if (colIndex % 2 == 0 && rowIndex % 2 == 0) {
                         TextPropertyModel textProperty = new TextPropertyModel { FontSize = "18" };
                         string cellName = "a_" + rowIndex + "_" + colIndex + "_" + tabMainGrid.Name;
@@ -494,7 +496,7 @@ namespace RenviRo {
                             Tag = textProperty
                         };
                         cell.Document = new FlowDocument { LineHeight = 1d, PagePadding = new Thickness(0d) };
-                        cell.Document.MouseLeftButtonDown += new MouseButtonEventHandler(TabDocument_MouseLeftButtonDown);
+                        cell.PreviewMouseLeftButtonDown += new MouseButtonEventHandler(TabDocument_MouseLeftButtonDown);
                         cell.ContextMenu = (ContextMenu)this.FindResource("TabMenu");
                         cell.GotFocus += new RoutedEventHandler(TabRichTextBox_GotFocus);
                         cell.TextChanged += new TextChangedEventHandler(TabRichTextBox_TextChanged);
@@ -527,8 +529,6 @@ namespace RenviRo {
         }
 
         private void tab_insert_col_Click(object sender, RoutedEventArgs e) {
-            oldCol = newCol;
-            newCol += 2;
             MenuItem menuItem = e.Source as MenuItem;
             UIElement target = ((menuItem.Parent as MenuItem).Parent as ContextMenu).PlacementTarget;
             RichTextBox richTextBox = target as RichTextBox;
@@ -537,6 +537,9 @@ namespace RenviRo {
                 if (tabMainGrid != null) {
                     Grid gridBorder = tabMainGrid.Parent as Grid;
                     ContentControl tableControl = gridBorder.Parent as ContentControl;
+                    // 列数取这张表格自己的
+                    oldCol = tabMainGrid.ColumnDefinitions.Count;
+                    newCol = oldCol + 2;
                     SetAddTableCol(tabMainGrid, oldCol, newCol, Convert.ToInt32(tableControl.Tag.ToString()));
                     CommandStack.AddUndoTable(tableControl, tabMainGrid, CommandTypes.EditTableProperty, new object[] { 0, 0, 0, 0, 0, 0, "", 0, 0, "addCol", oldCol, newCol, 1, 1 });
                 }

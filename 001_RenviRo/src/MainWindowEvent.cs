@@ -631,9 +631,9 @@ namespace RenviRo
                     {
                         ContentControl cc = img.Parent as ContentControl;
 
-                        // For QR codes the rotation sits on the container, not on an inner grid as
+                        // For QR codes the rotation sits on the image itself, not on an inner grid as
                         // it does for barcodes.
-                        RotateTransform rtTemp = cc.LayoutTransform as RotateTransform;
+                        RotateTransform rtTemp = img.LayoutTransform as RotateTransform;
                         if (rtTemp != null)
                         {
                             pre_rotate = rtTemp.Angle;
