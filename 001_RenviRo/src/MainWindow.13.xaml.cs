@@ -781,15 +781,9 @@ namespace RenviRo
             }
             if (!string.IsNullOrEmpty(Global.printerInfoModel.checkPrinterName))
             {
-                // The saved index is restored first. Under the heat-sensitive filter it can point
-                // past the shortened list, in which case both the combo box and the saved index
-                // fall back to the first entry.
-                cb_LocalPrint.SelectedIndex = Global.printerInfoModel.checkPrinterIndex;
-                if (Global.printerInfoModel.supportHeatSensitive && Global.printerInfoModel.checkPrinterIndex > productModel.Count - 1)
-                {
-                    cb_LocalPrint.SelectedIndex = 0;
-                    Global.printerInfoModel.checkPrinterIndex = 0;
-                }
+                // The saved printer is selected by its name (the saved index may come from another
+                // list), or the first entry when the heat-sensitive filter left it out.
+                cb_LocalPrint.SelectedIndex = Math.Max(0, productModel.FindIndex(o => o.productName == Global.printerInfoModel.checkPrinterName));
             }
             else
             {

@@ -35,8 +35,9 @@ namespace Update
         private void Window_Loaded(object sender, RoutedEventArgs e)
         {
             CloseOtherProcess();
-            CurrentDirectory = System.IO.Directory.GetCurrentDirectory();
-            TmpPath = System.IO.Directory.GetCurrentDirectory() + "\\Temp_Update";
+            // 程序所在的文件夹(同设计器的)，不随启动时的工作目录
+            CurrentDirectory = AppDomain.CurrentDomain.BaseDirectory.TrimEnd('\\');
+            TmpPath = CurrentDirectory + "\\Temp_Update";
             MainCurrentDirectory = CurrentDirectory;
             if (!string.IsNullOrWhiteSpace(StaticClass.UpdateURL))
             {

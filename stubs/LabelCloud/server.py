@@ -7,7 +7,9 @@ any other status is a failure), from the data files in data/, and it stores what
 (images, templates, device reports) in the store folder, so that an uploaded template is then
 listed in its group and found by the search. It answers the app and firmware checks from the versions
 sent, and serves the update package (a zip of data/update) at an address on the updater's host
-vendor-downloads.example, which the hosts file maps to 127.0.0.1.
+vendor-downloads.example and the firmware package (a zip of data/firmware: the printer's .log and a blank
+placeholder .bin) on the firmware window's host labelprinter-updates.example, both mapped to 127.0.0.1 by
+the hosts file.
 
     python3 stubs/LabelCloud/server.py [--port 8080] [--store DIR]
 
@@ -42,10 +44,10 @@ def version(text):
     return tuple(int(n) for n in re.findall(r"\d+", text or ""))
 
 
-def update_package():
-    """The update package: data/update zipped, its files at the program folder's paths."""
+def package(name):
+    """data/update or data/firmware zipped, its files at the paths they unpack to."""
     buffer = io.BytesIO()
-    folder = os.path.join(DATA, "update")
+    folder = os.path.join(DATA, name)
     with zipfile.ZipFile(buffer, "w", zipfile.ZIP_DEFLATED) as package:
         for root, _, names in os.walk(folder):
             for name in sorted(names):
@@ -167,17 +169,21 @@ class Handler(BaseHTTPRequestHandler):
                 return self.reply("5018")
             return self.reply("2000", [dict(i, facialUrl=self.base() + "/files/" + i["facialUrl"]) for i in icons])
         if path == "/user/v1/appInfo":
-            app, package = load("appInfo.json"), update_package()
+            app, update = load("appInfo.json"), package("update")
             app["isUpdate"] = str(version(self.headers.get("versionCode")) < version(app["newVersion"])).lower()
             app["url"] = "http://vendor-downloads.example:%d/files/update/update_%s.zip" % (
                 self.server.server_address[1], app["newVersion"])
-            app["newMd5"], app["targetSize"] = hashlib.md5(package).hexdigest(), str(len(package))
+            app["newMd5"], app["targetSize"] = hashlib.md5(update).hexdigest(), str(len(update))
             return self.reply("2000", app)
         if path == "/product/v1/firmwareInfo":
             firmware = load("firmware.json").get(sn[:4])
             if not firmware:
                 return self.reply("5018")
             firmware["isUpdate"] = str(version(query.get("firmwareVersion")) < version(firmware["newVersion"])).lower()
+            files = package("firmware")
+            firmware["url"] = "http://labelprinter-updates.example:%d/files/firmware/firmware_%s.zip" % (
+                self.server.server_address[1], firmware["newVersion"])
+            firmware["md5"], firmware["targetSize"] = hashlib.md5(files).hexdigest(), str(len(files))
             return self.reply("2000", firmware)
         if path == "/product/v1/queryProductGuideVideo":
             return self.reply("2000", load("videos.json").get(query.get("productNum", ""), []))
@@ -213,8 +219,8 @@ class Handler(BaseHTTPRequestHandler):
         self.reply("5007", code=404)
 
     def send_file(self, name):
-        if name.startswith("update/"):
-            return self.send_body(update_package())
+        if name.startswith("update/") or name.startswith("firmware/"):
+            return self.send_body(package(name.split("/")[0]))
         if name.startswith("store/"):
             path = os.path.join(self.store.folder, "templates", name[len("store/"):])
         elif name.startswith("images/"):

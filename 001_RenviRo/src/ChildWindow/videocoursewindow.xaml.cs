@@ -110,18 +110,12 @@ namespace RenviRo.ChildWindow
                     stackPanel.Children.Add(printerName);
                 }
             }
-            // A saved printer name means an earlier selection exists, so its saved index is
-            // restored. When supportHeatSensitive is set and that index is past the end, the
-            // selection falls back to 0 and the saved index is reset too; for example, index 4
-            // with three printers becomes 0. Without a saved name the first printer is chosen.
+            // A saved printer name means an earlier selection exists: that printer is selected by
+            // its name (the saved index may come from another list), or the first one when it
+            // isn't listed. Without a saved name the first printer is chosen.
             if (!string.IsNullOrEmpty(Global.printerInfoModel.checkPrinterName))
             {
-                cb_LocalPrint.SelectedIndex = Global.printerInfoModel.checkPrinterIndex;
-                if (Global.printerInfoModel.supportHeatSensitive && Global.printerInfoModel.checkPrinterIndex > printerList.Count - 1)
-                {
-                    cb_LocalPrint.SelectedIndex = 0;
-                    Global.printerInfoModel.checkPrinterIndex = 0;
-                }
+                cb_LocalPrint.SelectedIndex = Math.Max(0, printerList.FindIndex(o => o.productName == Global.printerInfoModel.checkPrinterName));
             }
             else
             {
