@@ -1,4 +1,5 @@
 using System.Data;
+using System.Reflection;
 using System.IO;
 using System.Text;
 using RenviRo.Tools;
@@ -20,6 +21,17 @@ namespace Tests
             Assert.Equal(2, table.Rows.Count);
             Assert.Equal("6901234567892", table.Rows[0]["条码"]);
             Assert.Equal("梨", table.Rows[1]["名称"]);
+        }
+
+        [Fact]
+        public void DesignerRunsAs32BitProcessForTheXlsProvider()
+        {
+            // Microsoft.Jet.OLEDB.4.0 (.xls) exists only for 32-bit processes
+            PortableExecutableKinds kinds;
+            ImageFileMachine machine;
+            typeof(ReadFileHelper).Assembly.ManifestModule.GetPEKind(out kinds, out machine);
+
+            Assert.True(kinds.HasFlag(PortableExecutableKinds.Required32Bit) || kinds.HasFlag(PortableExecutableKinds.Preferred32Bit), kinds.ToString());
         }
 
         [Fact]
