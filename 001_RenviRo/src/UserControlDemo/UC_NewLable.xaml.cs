@@ -377,12 +377,14 @@ namespace RenviRo.UserControlDemo
             }
 
 
-            // This restores the printer picked last time, and a stored index past the end of the
-            // list falls back to the first printer. Setting SelectedIndex raises SelectionChanged,
-            // which loads the template categories for that printer.
-            if (cb_LocalPrint.Items.Count > 0 && cb_LocalPrint.Items.Count > Global.printerInfoModel.checkPrinterIndex)
+            // This restores the printer picked last time, found by its name (the stored index may
+            // come from another list), and a printer no longer listed falls back to the first.
+            // Setting SelectedIndex raises SelectionChanged, which loads the template categories
+            // for that printer.
+            int printerIndex = printList == null ? -1 : printList.FindIndex(o => o.productName == Global.printerInfoModel.checkPrinterName);
+            if (printerIndex >= 0)
             {
-                cb_LocalPrint.SelectedIndex = Global.printerInfoModel.checkPrinterIndex;
+                cb_LocalPrint.SelectedIndex = printerIndex;
             }
             else
             {
