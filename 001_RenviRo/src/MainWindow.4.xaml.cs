@@ -278,6 +278,7 @@ namespace RenviRo
                     LabelHorizontal = isHorizontal,
                     IsAutoLenth = isAutoLength
                 };
+                CheckSerialPrinterPort();
                 PrinterWindow printSetWindow = new PrinterWindow(printerModel);
                 printSetWindow.Owner = this;
                 printSetWindow.ShowInTaskbar = false;

@@ -66,40 +66,7 @@ namespace RenviRo
 				}
 
 
-				// 串口打印机(驱动打印机 QY-M3、QY-D68、QY-M210 以外)按型号编号找到其串口、序列号和 MAC
-				string checkPrinterName = Global.printerInfoModel.checkPrinterName;
-				if (!checkPrinterName.Equals("QY-M3") && !checkPrinterName.Equals("QY-D68") && !checkPrinterName.Equals("QY-M210"))
-				{
-					var helper = new SerialPortHelper();
-					//检查打印机序列号
-					var printSn = helper.CheckSerialPort(Global.printerInfoModel.checkPrinterNum);
-					Global.printerInfoModel.checkPrinterSN = printSn[0];
-					Global.printerInfoModel.comNumber = printSn[1];
-					// A serial string of 17 or more characters is cut to the 15 characters after a
-					// 2-character prefix. Shorter strings are kept as they are.
-					if (printSn[0].Length < 17)
-					{
-						Global.printerInfoModel.checkPrinterSN = printSn[0];
-					}
-					else
-					{
-						Global.printerInfoModel.checkPrinterSN = printSn[0].Substring(2, 15);
-					}
-
-					if (!string.IsNullOrEmpty(Global.printerInfoModel.comNumber))
-					{
-						var printMac = helper.GetPrinterMac(Global.printerInfoModel.comNumber);
-						if (!string.IsNullOrWhiteSpace(printMac))
-						{
-							// The MAC is taken as the 12 characters after a 2-character prefix, so
-							// at least 14 characters are required.
-							if (printMac.Length >= 14)
-							{
-								Global.printerInfoModel.printerMac = printMac.Substring(2, 12);
-							}
-						}
-					}
-				}
+				CheckSerialPrinterPort();
 
 				if (Global.printerInfoModel.supportHeatSensitive)
 				{
@@ -117,6 +84,46 @@ namespace RenviRo
 					winow.TransfEvent += PrinterWindow_TransfEvent;
 					winow.TransfEventPrint += PrinterWindow_TransfEventPrint;
 					winow.ShowDialog();
+				}
+			}
+		}
+
+		/// <summary>
+		/// 串口打印机(驱动打印机 QY-M3、QY-D68、QY-M210 以外)按型号编号找到其串口、序列号和 MAC
+		/// </summary>
+		private void CheckSerialPrinterPort()
+		{
+			string checkPrinterName = Global.printerInfoModel.checkPrinterName;
+			if (!checkPrinterName.Equals("QY-M3") && !checkPrinterName.Equals("QY-D68") && !checkPrinterName.Equals("QY-M210"))
+			{
+				var helper = new SerialPortHelper();
+				//检查打印机序列号
+				var printSn = helper.CheckSerialPort(Global.printerInfoModel.checkPrinterNum);
+				Global.printerInfoModel.checkPrinterSN = printSn[0];
+				Global.printerInfoModel.comNumber = printSn[1];
+				// A serial string of 17 or more characters is cut to the 15 characters after a
+				// 2-character prefix. Shorter strings are kept as they are.
+				if (printSn[0].Length < 17)
+				{
+					Global.printerInfoModel.checkPrinterSN = printSn[0];
+				}
+				else
+				{
+					Global.printerInfoModel.checkPrinterSN = printSn[0].Substring(2, 15);
+				}
+
+				if (!string.IsNullOrEmpty(Global.printerInfoModel.comNumber))
+				{
+					var printMac = helper.GetPrinterMac(Global.printerInfoModel.comNumber);
+					if (!string.IsNullOrWhiteSpace(printMac))
+					{
+						// The MAC is taken as the 12 characters after a 2-character prefix, so
+						// at least 14 characters are required.
+						if (printMac.Length >= 14)
+						{
+							Global.printerInfoModel.printerMac = printMac.Substring(2, 12);
+						}
+					}
 				}
 			}
 		}
