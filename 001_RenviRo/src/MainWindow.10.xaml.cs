@@ -291,6 +291,7 @@ namespace RenviRo
                     string isunder = "false";
                     // SelectAll makes the style queries below read the whole text. A mixed style
                     // returns UnsetValue and is recorded as "false".
+                    TextPointer selectionStart = rich.Selection.Start, selectionEnd = rich.Selection.End; // 读完样式后恢复用户的选择
                     rich.SelectAll();
 
                     object a = rich.Selection.GetPropertyValue(Xceed.Wpf.Toolkit.RichTextBoxFormatBarManager.FontWeightProperty);
@@ -319,6 +320,7 @@ namespace RenviRo
                         isunder = "true";
                     else
                         isunder = "false";
+                    rich.Selection.Select(selectionStart, selectionEnd);
 
                     int ZIndex1 = Panel.GetZIndex(rich);
                     string str = ControlToJsonHelper.GetControlToJson(rich, ZIndex1, point, angle, isbold, isitalic, isunder, "false");
@@ -361,6 +363,7 @@ namespace RenviRo
                                     return;
                                 }
                             }
+                            TextPointer selectionStart = richTextBox.Selection.Start, selectionEnd = richTextBox.Selection.End; // 读完样式后恢复用户的选择
                             richTextBox.SelectAll();
                             object fontweight = richTextBox.Selection.GetPropertyValue(Xceed.Wpf.Toolkit.RichTextBoxFormatBarManager.FontWeightProperty);
                             if (fontweight == DependencyProperty.UnsetValue)
@@ -388,6 +391,7 @@ namespace RenviRo
                                 isunder = "true";
                             else
                                 isunder = "false";
+                            richTextBox.Selection.Select(selectionStart, selectionEnd);
 
 
                             // A black background is saved as the white flag, which marks inverted
@@ -469,6 +473,7 @@ namespace RenviRo
                                             return;
                                         }
                                     }
+                                    TextPointer selectionStart = richTextBox.Selection.Start, selectionEnd = richTextBox.Selection.End; // 读完样式后恢复用户的选择
                                     richTextBox.SelectAll();
                                     object fontweight = richTextBox.Selection.GetPropertyValue(Xceed.Wpf.Toolkit.RichTextBoxFormatBarManager.FontWeightProperty);
                                     if (fontweight == DependencyProperty.UnsetValue)
@@ -496,6 +501,7 @@ namespace RenviRo
                                         isunder1 = "true";
                                     else
                                         isunder1 = "false";
+                                    richTextBox.Selection.Select(selectionStart, selectionEnd);
 
 
                                     if (richTextBox.Background.ToString() == System.Windows.Media.Brushes.Black.ToString())
@@ -581,6 +587,7 @@ namespace RenviRo
                                     return;
                                 }
                             }
+                            TextPointer selectionStart = richText.Selection.Start, selectionEnd = richText.Selection.End; // 读完样式后恢复用户的选择
                             richText.SelectAll();
                             object fontweight = richText.Selection.GetPropertyValue(Xceed.Wpf.Toolkit.RichTextBoxFormatBarManager.FontWeightProperty);
                             if (fontweight == DependencyProperty.UnsetValue)
@@ -608,6 +615,7 @@ namespace RenviRo
                                 isunder = "true";
                             else
                                 isunder = "false";
+                            richText.Selection.Select(selectionStart, selectionEnd);
                         }
                     }
                     int ZIndex = Panel.GetZIndex(dock);
@@ -667,6 +675,7 @@ namespace RenviRo
                                     return;
                                 }
                             }
+                            TextPointer selectionStart = richText.Selection.Start, selectionEnd = richText.Selection.End; // 读完样式后恢复用户的选择
                             richText.SelectAll();
                             object fontweight = richText.Selection.GetPropertyValue(Xceed.Wpf.Toolkit.RichTextBoxFormatBarManager.FontWeightProperty);
                             if (fontweight == DependencyProperty.UnsetValue)
@@ -694,6 +703,7 @@ namespace RenviRo
                                 isunder = "true";
                             else
                                 isunder = "false";
+                            richText.Selection.Select(selectionStart, selectionEnd);
                         }
                     }
                     int ZIndex = Panel.GetZIndex(gridElement);

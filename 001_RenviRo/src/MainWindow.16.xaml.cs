@@ -114,11 +114,12 @@ namespace RenviRo
                 }
                 else
                 {
-                    cm_Paste_Click(null, null);
+                    // 剪贴板上是元素时粘贴元素；是文字时粘贴进获得焦点的文本框，否则成为新文本
+                    cm_Paste_Click(sender, e);
                 }
                 isKeyboard = false;
-                // 已复制、剪切了元素，文本框自己的复制、剪切不再执行
-                e.Handled = e.Key != Key.V;
+                // 已复制、剪切、粘贴过，文本框自己的复制、剪切、粘贴不再执行
+                e.Handled = true;
             }
         }
 
@@ -675,7 +676,8 @@ namespace RenviRo
                 (weight != DependencyProperty.UnsetValue && (FontWeight)weight == FontWeights.Bold).ToString().ToLower(),
                 (style != DependencyProperty.UnsetValue && (FontStyle)style == FontStyles.Italic).ToString().ToLower(),
                 (range.GetPropertyValue(Inline.TextDecorationsProperty) == TextDecorations.Underline).ToString().ToLower(),
-                (richTextBox.Background.ToString() == Brushes.Black.ToString()).ToString().ToLower()
+                // 反白是黑底白字；单元格选中时只有黑底
+                (richTextBox.Background.ToString() == Brushes.Black.ToString() && richTextBox.Foreground.ToString() == Brushes.White.ToString()).ToString().ToLower()
             };
         }
 

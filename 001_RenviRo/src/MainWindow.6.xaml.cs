@@ -94,7 +94,6 @@ namespace RenviRo
                                 Width = 2,
                                 HorizontalAlignment = System.Windows.HorizontalAlignment.Stretch,
                                 BorderThickness = new Thickness(0),
-                                Background = Brushes.Black
                             };
 
                             spliter.Style = GetTableLineStyle(LineStyle);
@@ -693,9 +692,9 @@ namespace RenviRo
                     Grid currentGrid = item.Parent as Grid;
                     if (currentGrid != null)
                     {
-                        // Split resets only the anchor cell's span, margin and z-index. Cells that
+                        // Split resets only the right-clicked cell's span, margin and z-index. Cells that
                         // were covered are still in the grid and show again.
-                        string rtbName = "a_" + px1 + "_" + py1 + "_" + currentGrid.Name;
+                        string rtbName = item.Name;
                         if (!string.IsNullOrEmpty(isFirstPoint))
                         {
                             ClearCheck(currentGrid);

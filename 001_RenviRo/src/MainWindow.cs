@@ -549,7 +549,11 @@ namespace RenviRo
             if (printGrid != null && e.OriginalSource != printGrid && (source == null || printGrid.IsAncestorOf(source)))
             {
                 // 右键同左键一样选中其下的元素(已选中的保持)，菜单各项作用于它
-                Visual hit = printGrid.InputHitTest(e.GetPosition(printGrid)) as Visual;
+                DependencyObject hitObject = printGrid.InputHitTest(e.GetPosition(printGrid)) as DependencyObject;
+                // 文本框里命中的是其文档内容(Run、Paragraph、FlowDocument)，沿逻辑树找到其 RichTextBox
+                while (hitObject is ContentElement)
+                    hitObject = LogicalTreeHelper.GetParent(hitObject);
+                Visual hit = hitObject as Visual;
                 FrameworkElement element = hit == null ? null : printGrid.Children.OfType<FrameworkElement>().FirstOrDefault(c => c == hit || c.IsAncestorOf(hit));
                 if (element != null && element.Name != checkControlName && (checkAllList == null || !checkAllList.Contains(element.Name)))
                 {

@@ -270,7 +270,6 @@ namespace RenviRo {
                             Width = 2d,
                             HorizontalAlignment = HorizontalAlignment.Stretch,
                             BorderThickness = new Thickness(0d),
-                            Background = Brushes.Black
                         };
                         Grid.SetColumn(splitter, colIndex);
                         Grid.SetRow(splitter, rowIndex);
@@ -309,7 +308,6 @@ namespace RenviRo {
                                 Height = 2d,
                                 HorizontalAlignment = HorizontalAlignment.Stretch,
                                 BorderThickness = new Thickness(0d),
-                                Background = Brushes.Black
                             };
                             Grid.SetColumn(splitter, colIndex);
                             Grid.SetRow(splitter, rowIndex);
@@ -512,7 +510,6 @@ namespace RenviRo {
                             Height = 2d,
                             HorizontalAlignment = HorizontalAlignment.Stretch,
                             BorderThickness = new Thickness(0d),
-                            Background = Brushes.Black
                         };
                         splitter.Style = GetTableLineStyle(LineStyle);
                         Grid.SetColumn(splitter, colIndex);
