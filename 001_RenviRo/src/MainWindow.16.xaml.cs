@@ -545,6 +545,8 @@ namespace RenviRo
                     {
                         SetTextSaveJson(item, richTextBox, angle, location, metaData);
                         metaData["textInfo"]["isWhiteOnBlack"] = style[3];
+                        // 绑定数据窗口(BindingDataOpenWindow)按主窗口的名称重建文本、二维码和图片
+                        metaData["controlName"] = richTextBox.Name;
                     }
                     else if (item.Name.StartsWith("cc_outer"))
                     {
@@ -555,6 +557,10 @@ namespace RenviRo
                     {
                         // 图标的类别(Tag：类别A_类别B)按 facialId 保存，打开时还原为 Tag
                         metaData["facialId"] = ((Image)((ContentControl)item).Content).Tag.ToString();
+                    }
+                    if ((item as ContentControl)?.Content is Image image)
+                    {
+                        metaData["controlName"] = image.Name;
                     }
                     foreach (string key in new[] { "x", "y", "width", "height" })
                     {
