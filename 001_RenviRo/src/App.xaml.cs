@@ -19,6 +19,13 @@ namespace RenviRo
         }
         private void App_DispatcherUnhandledException(object sender, DispatcherUnhandledExceptionEventArgs e)
         {
+            // The clipboard error that Application_DispatcherUnhandledException has already
+            // handled stays silent; any other error is logged and shown.
+            if (!e.Handled)
+            {
+                System.Diagnostics.Trace.TraceError(e.Exception.ToString());
+                MessageBox.Show(e.Exception.Message, "Error", MessageBoxButton.OK, MessageBoxImage.Error);
+            }
             e.Handled = true;
         }
         /// <summary>
