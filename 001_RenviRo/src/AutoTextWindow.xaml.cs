@@ -107,6 +107,11 @@ namespace RenviRo
                     }
                 }
             }
+            if (string.IsNullOrEmpty(str2))
+            {
+                tb_source.Text = sequenceTextModel.SourceText;
+                return;
+            }
             GetStr2(str1, str2, str3);
         }
         private string GetLetterAndNumber(string str)
