@@ -216,7 +216,7 @@ namespace RenviRo {
         private void txt_content_Pasting(object sender, DataObjectPastingEventArgs e) {
             if (e.DataObject.GetDataPresent(typeof(String))) {
                 String text = (String)e.DataObject.GetData(typeof(String));
-                if (!isNumberic(text, true)) {
+                if (!isNumberic(text, true) || txt_content.Text.Length - txt_content.SelectedText.Length + text.Length > inputMaxLength) {
                     e.CancelCommand();
                 }
             } else {
@@ -249,7 +249,7 @@ namespace RenviRo {
             // when the text is already at inputMaxLength. The length rule is skipped while some
             // text is selected, because typing then replaces the selection instead of growing the
             // text.
-            if ((!isNumberic(e.Text, false) || textBox.Text.Length >= inputMaxLength) && string.IsNullOrWhiteSpace(textBox.SelectedText)) {
+            if (!isNumberic(e.Text, false) || (textBox.Text.Length >= inputMaxLength && string.IsNullOrWhiteSpace(textBox.SelectedText))) {
                 e.Handled = true;
             } else
                 e.Handled = false;
