@@ -34,6 +34,9 @@ namespace RenviRo
 
         Dictionary<string, string> tempDic = new Dictionary<string, string>();
 
+        [System.Runtime.InteropServices.DllImport("gdi32.dll")]
+        private static extern bool DeleteObject(IntPtr hObject);
+
         /// <summary>
         /// 直接绑定（不再进入子窗体）
         /// </summary>
@@ -609,6 +612,9 @@ namespace RenviRo
                 System.Drawing.Bitmap bit = new System.Drawing.Bitmap(bitmap);
                 IntPtr mybitmap = bit.GetHbitmap();
                 img.Source = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(mybitmap, IntPtr.Zero, System.Windows.Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
+                DeleteObject(mybitmap);
+                bit.Dispose();
+                bitmap.Dispose();
             }
 
             // When both are present, OriginImg overrides ImgCoding as the image source.
@@ -618,6 +624,9 @@ namespace RenviRo
                 System.Drawing.Bitmap bit = new System.Drawing.Bitmap(bitmap1);
                 IntPtr mybitmap = bit.GetHbitmap();
                 img.Source = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(mybitmap, IntPtr.Zero, System.Windows.Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
+                DeleteObject(mybitmap);
+                bit.Dispose();
+                bitmap1.Dispose();
             }
 
             img.Tag = "";
@@ -693,6 +702,9 @@ namespace RenviRo
                 System.Drawing.Bitmap bit = new System.Drawing.Bitmap(bitmap);
                 IntPtr mybitmap = bit.GetHbitmap();
                 img.Source = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(mybitmap, IntPtr.Zero, System.Windows.Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
+                DeleteObject(mybitmap);
+                bit.Dispose();
+                bitmap.Dispose();
             }
             if (!string.IsNullOrEmpty(model.OriginImg))
             {
@@ -700,6 +712,9 @@ namespace RenviRo
                 System.Drawing.Bitmap bit = new System.Drawing.Bitmap(bitmap1);
                 IntPtr mybitmap = bit.GetHbitmap();
                 img.Source = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(mybitmap, IntPtr.Zero, System.Windows.Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
+                DeleteObject(mybitmap);
+                bit.Dispose();
+                bitmap1.Dispose();
             }
             img.Tag = "";
             grid_parent.Children.Add(img);
@@ -773,8 +788,9 @@ namespace RenviRo
                 byte[] arr = Convert.FromBase64String(base64Code);
                 System.IO.MemoryStream ms = new System.IO.MemoryStream(arr);
                 System.Drawing.Bitmap bmp = new System.Drawing.Bitmap(ms);
+                image = new System.Drawing.Bitmap(bmp);
+                bmp.Dispose();
                 ms.Close();
-                image = bmp;
                 return image;
             }
             catch (Exception)
