@@ -52,6 +52,7 @@ namespace RenviRo
             InitializeComponent();
             SetType();
             SetColCheck(colNames);
+            cb_Text.IsChecked = isText;
         }
         #endregion
 
