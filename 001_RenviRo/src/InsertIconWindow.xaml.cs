@@ -259,14 +259,14 @@ namespace RenviRo
             }
             else
             {
-                if (image == null)
+                if (image == null || comb_2.SelectedValue == null)
                 {
                     MessageBox.Show("请选择插入的图标");
                     return;
                 }
                 // This path needs both combo boxes to have a selection; it is reached only after
-                // an image was picked, which requires a loaded icon list and so a selected
-                // subcategory.
+                // an image was picked and a subcategory is selected, which implies a selected
+                // top-level category.
                 insertIconModel.ClassA = comb_1.SelectedValue.ToString();
                 insertIconModel.ClassB = comb_2.SelectedValue.ToString();
                 insertIconModel.ImageBase = image;
