@@ -216,8 +216,9 @@ namespace RenviRo
         public Bitmap ImageSourceToBitmap(ImageSource imageSource)
         {
             System.Windows.Media.Imaging.BitmapSource bitmapSource = (System.Windows.Media.Imaging.BitmapSource)imageSource;
+            bitmapSource = new FormatConvertedBitmap(bitmapSource, PixelFormats.Pbgra32, null, 0);
 
-            // The copy assumes the source holds 4 bytes per pixel in the same layout. The buffer
+            // The source is first converted to 4 bytes per pixel in the same layout. The buffer
             // size is the row count times the stride.
             Bitmap bitmap = new Bitmap(bitmapSource.PixelWidth, bitmapSource.PixelHeight, System.Drawing.Imaging.PixelFormat.Format32bppPArgb);
             BitmapData data = bitmap.LockBits(new System.Drawing.Rectangle(System.Drawing.Point.Empty, bitmap.Size), ImageLockMode.WriteOnly, System.Drawing.Imaging.PixelFormat.Format32bppPArgb);
@@ -312,6 +313,7 @@ namespace RenviRo
                 this.img_source.Source = this.insertImageModel.ImageBase;
             }
             Init();
+            isCut = false;
             // Both sliders go back to 100, which reapplies an unchanged modulation to the freshly
             // loaded picture.
             slider_1.Value = 100;
