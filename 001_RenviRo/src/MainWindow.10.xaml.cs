@@ -144,10 +144,12 @@ namespace RenviRo
 
 
         #region 复制粘贴
+        private bool isTextCut = false;
+
         /// <summary>
         /// Cut on a text box only copies, so the text box keeps its content. Every other element is
-        /// copied first and then deleted, and that order must stay so the element still exists
-        /// while its JSON is built.
+        /// copied first and then deleted, unless only its selected text was cut, and that order must
+        /// stay so the element still exists while its JSON is built.
         /// </summary>
         private void cm_Cut_Click(object sender, RoutedEventArgs e)
         {
@@ -165,8 +167,10 @@ namespace RenviRo
                     }
                     else
                     {
+                        isTextCut = false;
                         cm_Copy_Click(sender, e);
-                        btn_Delete_Click(sender, e);
+                        if (!isTextCut)
+                            btn_Delete_Click(sender, e);
                     }
                 }
             }
@@ -360,6 +364,7 @@ namespace RenviRo
                                 if (isCut)
                                 {
                                     richTextBox.Cut();
+                                    isTextCut = true;
                                     return;
                                 }
                             }
@@ -470,6 +475,7 @@ namespace RenviRo
                                         if (isCut)
                                         {
                                             richTextBox.Cut();
+                                            isTextCut = true;
                                             return;
                                         }
                                     }
@@ -584,6 +590,7 @@ namespace RenviRo
                                 if (isCut)
                                 {
                                     richText.Cut();
+                                    isTextCut = true;
                                     return;
                                 }
                             }
@@ -672,6 +679,7 @@ namespace RenviRo
                                 if (isCut)
                                 {
                                     richText.Cut();
+                                    isTextCut = true;
                                     return;
                                 }
                             }

@@ -816,13 +816,15 @@ namespace RenviRo
 
 		/// <summary>
 		/// Copy runs before delete. Copy sees the "btn_Cut" sender name and marks the copy as a
-		/// cut.
+		/// cut. When only the selected text of a text box was cut, the element stays.
 		/// </summary>
 		private void btn_Cut_Click(object sender, RoutedEventArgs e)
 		{
 			PasteNum = 0;
+			isTextCut = false;
 			btn_Copy_Click(sender, e);
-			btn_Delete_Click(sender, e);
+			if (!isTextCut)
+				btn_Delete_Click(sender, e);
 		}
 
 		private void btn_Delete_Click(object sender, RoutedEventArgs e)
