@@ -318,6 +318,7 @@ namespace RenviRo
                                     commandInfoModel.OldFontFamily = item.NewFontFamily;
                                     commandInfoModel.NewFontFamily = item.OldFontFamily;
                                     commandInfoModels.Add(commandInfoModel);
+                                    richTextBox.SelectAll();
                                     richTextBox.Selection.ApplyPropertyValue(FontFamilyProperty, item.OldFontFamily);
                                     richTextBox.FontFamily = new FontFamily(item.OldFontFamily);
                                 }
