@@ -552,11 +552,9 @@ namespace RenviRo
                             allControlIsHeight += item.ActualHeight;
                             dicChangeImage.Add(item.Name, item.Margin.Top);
                             listControlTop.Add(item.Margin.Top);
-                            // indexNumber counts all children, not just selected ones. So min and
-                            // max are seeded only when the first child is selected. Otherwise they
-                            // start at 0, and a minimum top of 0 can be kept even if no item sits
-                            // there.
-                            if (indexNumber == 0)
+                            // Min and max are seeded from the first selected item, so they always
+                            // start from the position of a real selected item.
+                            if (listControlTop.Count == 1)
                             {
                                 maxControlTop = item.Margin.Top;
                                 maxControlHeight = item.ActualHeight;
@@ -669,7 +667,7 @@ namespace RenviRo
                             allControlIsHeight += item.ActualWidth;
                             dicChangeImage.Add(item.Name, item.Margin.Left);
                             listControlLeft.Add(item.Margin.Left);
-                            if (indexNumber == 0)
+                            if (listControlLeft.Count == 1)
                             {
                                 maxControlLeft = item.Margin.Left;
                                 maxControlHeight = item.ActualWidth;
