@@ -22,31 +22,37 @@ namespace RenviRo
 
             try
             {
-                // Fixed at three bytes, so the length check below always passes even when Read
-                // returns fewer bytes or the port is closed and unmatched bytes stay zero.
+                // Each three-byte frame is read whole, and frames are handled while bytes remain
+                // buffered.
                 byte[] receivedData = new byte[3];
+                int count;
 
-                if (serialPort.IsOpen)
-                    serialPort.Read(receivedData, 0, receivedData.Length);
+                do
+                {
+                    count = 0;
+                    if (serialPort.IsOpen)
+                        while (count < receivedData.Length)
+                            count += serialPort.Read(receivedData, count, receivedData.Length - count);
 
-                if (receivedData.Length == 3)
-                {       //如果是正确地通讯的话，一帧通讯指令返回的结果应该是三个字节
-                    if (receivedData[0] == 0x1a && receivedData[1] == 0x03 && receivedData[2] == 0xa9)
-                        MessageBox.Show("高温异常");
-                    if (receivedData[0] == 0x1a && receivedData[1] == 0x05 && receivedData[2] == 0x99)
-                    {
-                        Global.isCancel = true;
-                        MessageBox.Show("纸仓盖已打开，请关闭纸仓盖后使用");
+                    if (count == 3)
+                    {       //如果是正确地通讯的话，一帧通讯指令返回的结果应该是三个字节
+                        if (receivedData[0] == 0x1a && receivedData[1] == 0x03 && receivedData[2] == 0xa9)
+                            MessageBox.Show("高温异常");
+                        if (receivedData[0] == 0x1a && receivedData[1] == 0x05 && receivedData[2] == 0x99)
+                        {
+                            Global.isCancel = true;
+                            MessageBox.Show("纸仓盖已打开，请关闭纸仓盖后使用");
+                        }
+                        // This frame cancels the job without telling the user.
+                        if (receivedData[0] == 0x1a && receivedData[1] == 0x0b && receivedData[2] == 0xb8)
+                        {
+                            Global.isCancel = true;
+                        }
+
                     }
-                    // This frame cancels the job without telling the user.
-                    if (receivedData[0] == 0x1a && receivedData[1] == 0x0b && receivedData[2] == 0xb8)
-                    {
-                        Global.isCancel = true;
-                    }
-
-                }
-                else
-                    return;
+                    else
+                        return;
+                } while (serialPort.IsOpen && serialPort.BytesToRead > 0);
 
             }
             catch (Exception)
