@@ -126,11 +126,9 @@ namespace RenviRo
                                             Boolean isBold = false;
                                             // GetPropertyValue returns
                                             // DependencyProperty.UnsetValue when the selection has
-                                            // mixed weights. The cast to FontWeight assumes one
-                                            // uniform value, which SelectAll over uniformly
-                                            // formatted text gives.
+                                            // mixed weights, which is treated as not bold.
                                             object fw = rt.Selection.GetPropertyValue(Control.FontWeightProperty);
-                                            if (FontWeights.Bold == (FontWeight)fw)
+                                            if (fw != DependencyProperty.UnsetValue && FontWeights.Bold == (FontWeight)fw)
                                             {
                                                 isBold = true;
                                             }
@@ -371,10 +369,10 @@ namespace RenviRo
                             {
                                 //设置加粗
                                 bool isBold = false;
-                                // A mixed weight selection makes the cast fail; SelectAll above is
-                                // expected to give one uniform weight.
+                                // A mixed weight selection returns an unset value and is treated
+                                // as not bold.
                                 object fw = rt.Selection.GetPropertyValue(Control.FontWeightProperty);
-                                if (FontWeights.Bold == (FontWeight)fw)
+                                if (fw != DependencyProperty.UnsetValue && FontWeights.Bold == (FontWeight)fw)
                                 {
                                     isBold = true;
                                     rt.Selection.ApplyPropertyValue(TextElement.FontWeightProperty, FontWeights.Normal);
@@ -679,7 +677,7 @@ namespace RenviRo
                                     textPropertyModel.FontSize = (1 + double.Parse(textPropertyModel.FontSize)).ToString();
 
                                     //计算厚度
-                                    tb.Height = (1 + double.Parse(textPropertyModel.FontSize)) * FontSizeScale;
+                                    tb.Height = double.Parse(textPropertyModel.FontSize) * FontSizeScale;
 
                                     tb.Tag = textPropertyModel;
                                     // The toolbar shows the stored unscaled size.
@@ -704,7 +702,7 @@ namespace RenviRo
                                     textPropertyModel.FontSize = (double.Parse(textPropertyModel.FontSize) - 1).ToString();
 
                                     //计算厚度
-                                    tb.Height = (double.Parse(textPropertyModel.FontSize) - 1) * FontSizeScale;
+                                    tb.Height = double.Parse(textPropertyModel.FontSize) * FontSizeScale;
 
                                     tb.Tag = textPropertyModel;
                                     cb_FontSize.Text = textPropertyModel.FontSize;
