@@ -133,9 +133,8 @@ namespace RenviRo
                     {
                         // This accepts only a match strictly after the current focus, in row-major
                         // order. Without it, "find next" would stop again on the cell already
-                        // highlighted. For a fresh search focusRow and focusCol start at 0, so a
-                        // match in cell (0,0) is skipped.
-                        if ((i == selectByRCModel.focusRow && j > selectByRCModel.focusCol) || i > selectByRCModel.focusRow)
+                        // highlighted. A fresh search takes the first match, including cell (0,0).
+                        if (isNewSearch || (i == selectByRCModel.focusRow && j > selectByRCModel.focusCol) || i > selectByRCModel.focusRow)
                         {
                             selectByRCModel.starRow = i;
                             selectByRCModel.starCol = j;
@@ -828,7 +827,7 @@ namespace RenviRo
                         if (gd != null)
                         {
                             ContentControl cc = gd.Parent as ContentControl;
-                            if (textbox.Width + cc.Margin.Left >= rightMarginValue - 20)
+                            if (cc != null && textbox.Width + cc.Margin.Left >= rightMarginValue - 20)
                             {
                                 if (cc != null)
                                 {
