@@ -683,8 +683,8 @@ namespace RenviRo
             if (textTpe.Equals("timeStamp"))
             {
                 Thread.Sleep(1);
-                timeID = System.DateTime.Now.ToString("yyyyMMddHHmmss");
-                tpname = "rtb_date_" + timeID + "_" + model.TimestampSelectIndex;
+                timeID = System.DateTime.Now.ToString("yyyyMMddHHmmssffff");
+                tpname = "rtb_date_" + timeID.Substring(0, 14) + "_" + model.TimestampSelectIndex + "_" + timeID.Substring(14);
                 RTB.IsReadOnly = true;
                 dp.Tag = model.TimestampText == null ? "" : model.TimestampText;//为后面批量打印服务
             }
@@ -745,7 +745,7 @@ namespace RenviRo
             }
             if (isParse)
             {
-                dp.Margin = new Thickness(model.Left + 5 * PasteNum, model.Top + 5 * PasteNum, RTB.Width + (model.Left + 5 * PasteNum) + 20 - maxContrSize, model.Top + 5 * PasteNum + 20 - maxContrSize);
+                dp.Margin = new Thickness(model.Left + 5 * PasteNum, model.Top + 5 * PasteNum, model.Width + (model.Left + 5 * PasteNum) + 20 - maxContrSize, model.Top + 5 * PasteNum + 20 - maxContrSize);
                 GetClearSelect(printGrid);
                 if (RTB != null)
                 {
