@@ -376,10 +376,9 @@ namespace RenviRo
                             i--;
                         }
                     }
-                    // This check runs even after a splitter was removed at this index and i was
-                    // decremented. When that happens at i=0, i is -1, and indexing Children
-                    // throws.
-                    if (tabMainGrid.Children[i] is RichTextBox)
+                    // This check is skipped when the child at this index was a splitter, so a
+                    // child that moved into this index is read on the next pass.
+                    else if (tabMainGrid.Children[i] is RichTextBox)
                     {
                         RichTextBox reachObj = tabMainGrid.Children[i] as RichTextBox;
                         string[] reachObjName = reachObj.Name.Split('_');
@@ -600,7 +599,7 @@ namespace RenviRo
                             i--;
                         }
                     }
-                    if (tabMainGrid.Children[i] is RichTextBox)
+                    else if (tabMainGrid.Children[i] is RichTextBox)
                     {
                         RichTextBox reachObj = tabMainGrid.Children[i] as RichTextBox;
                         string[] reachObjName = reachObj.Name.Split('_');
