@@ -186,9 +186,9 @@ namespace RenviRo
                                 // This copy is taken before any column is removed, so it serves as
                                 // the "before" state of the undo step.
                                 DataTable oldDt = dtSource.Copy();
-                                if (dtSource.Columns.Contains(dpSysRichBox.Name))
+                                if (dtSource.Columns.Contains(dpSysRichBox.Name) && dsSource == null)
                                 {
-                                    dtSource.Columns.Remove(checkRichTextBoxName);
+                                    dtSource.Columns.Remove(dpSysRichBox.Name);
                                     //刷新绑定
                                     dataGrid1.ItemsSource = null;
                                     dataGrid1.ItemsSource = dtSource.DefaultView;
@@ -260,7 +260,7 @@ namespace RenviRo
                                     textBlock = item as TextBlock;
                                 }
                             }
-                            // Unlike the text branches, this branch records no undo step for the
+                            // Like the text branches, this branch records an undo step for the
                             // column it removes.
                             if (imgBar != null && dtSource != null)
                             {
@@ -307,6 +307,7 @@ namespace RenviRo
                                         }
                                     }
                                 }
+                                CommandStack.AddSerializeUndo(imgBar, CommandTypes.AddSerialize, oldDt, dtSource, imgBar.Name, bindingName);
                             }
                         }
                     }
@@ -352,7 +353,7 @@ namespace RenviRo
                         DataTable oldDt = dtSource.Copy();
                         if (dtSource.Columns.Contains(dpSysRichBox.Name))
                         {
-                            dtSource.Columns.Remove(checkRichTextBoxName);
+                            dtSource.Columns.Remove(dpSysRichBox.Name);
                             //刷新绑定
                             dataGrid1.ItemsSource = null;
                             dataGrid1.ItemsSource = dtSource.DefaultView;
