@@ -44,6 +44,7 @@ namespace RenviRo
                         bi3.UriSource = new Uri(outerModel.FilePath);
                         bi3.EndInit();
                         imgTemp.Source = bi3;
+                        imgTemp.Tag = outerModel.FilePath;
                     }
 
                     ContentControl ccImgTemp = imgTemp.Parent as ContentControl;
