@@ -408,11 +408,12 @@ namespace RenviRo
         private void num_month_ValueChanged(object sender, RoutedEventArgs e)
         {
 
-            // Skips only the first ValueChanged, the one raised by SetDateTime during
-            // construction. Later changes recalculate the day limit.
+            // The first ValueChanged, the one raised by SetDateTime during construction, only
+            // sets the day limit for the starting month. Later changes also refresh the preview.
             if (isLoading2)
             {
                 isLoading2 = false;
+                this.num_day.Maximum = DateTime.DaysInMonth(this.num_year.Value.Value, this.num_month.Value.Value);
             }
             else
             {
