@@ -23,10 +23,9 @@ namespace RenviRo.Tools
                     else
                     {
                         DirectoryInfo d1 = new DirectoryInfo(d);
-                        // Only calls itself recursively when the subfolder holds files directly. A
-                        // subfolder holding only folders is not emptied, so Directory.Delete
-                        // throws and is ignored.
-                        if (d1.GetFiles().Length != 0)
+                        // Calls itself recursively when the subfolder holds any entries, files or
+                        // folders, so it is emptied before Directory.Delete.
+                        if (d1.GetFileSystemInfos().Length != 0)
                         {
                             DeleteFolder(d1.FullName);////递归删除子文件夹
                         }
