@@ -108,8 +108,10 @@ namespace RenviRo.Tools
             fixed (byte* pB = bits)
             {
                 IntPtr ptr = new IntPtr(pB);
-                System.Drawing.Bitmap bitmap = new System.Drawing.Bitmap(width, height, stride, System.Drawing.Imaging.PixelFormat.Format32bppPArgb, ptr);
-                return bitmap;
+                using (System.Drawing.Bitmap bitmap = new System.Drawing.Bitmap(width, height, stride, System.Drawing.Imaging.PixelFormat.Format32bppPArgb, ptr))
+                {
+                    return new System.Drawing.Bitmap(bitmap);
+                }
             }
         }
 
@@ -193,9 +195,10 @@ namespace RenviRo.Tools
                 encoder.Save(ms);
                 ms.Position = 0;
                 bmpImage.BeginInit();
+                bmpImage.CacheOption = BitmapCacheOption.OnLoad;
                 bmpImage.StreamSource = ms;
-                // With the default cache option, the image may still read the stream after it is
-                // closed. Callers get null on any exception.
+                // OnLoad decodes the image during EndInit, so the stream can be closed afterwards.
+                // Callers get null on any exception.
                 bmpImage.EndInit();
                 ms.Close();
 
