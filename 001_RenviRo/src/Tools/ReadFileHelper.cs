@@ -39,7 +39,7 @@ namespace RenviRo.Tools
                     ("Provider=Microsoft.Jet.OLEDB.4.0;Data Source = " + FileName
                     + ";Extended Properties = 'Excel 8.0;HDR=NO;IMEX=1';");
 
-            // The connection is not closed in this method, so it stays open after return.
+            // The connection is closed before this method returns.
             odbcexcel.Open();
 
             System.Data.DataTable odbcSchema;
@@ -89,6 +89,7 @@ namespace RenviRo.Tools
                     }
                 }
             }
+            odbcexcel.Close();
             return ds;
         }
 
@@ -145,6 +146,7 @@ namespace RenviRo.Tools
                     }
                 }
             }
+            odbcexcel.Close();
             // The sheet list is returned only when there is more than one sheet, so a caller can
             // read null as "nothing to choose". A single-sheet workbook also gives null, even
             // though dsResult holds that sheet.
