@@ -75,10 +75,16 @@ namespace RenviRo.Tools
         public static void StreamToFile(Stream stream, string fileName)
         {
             //把 Stream 转换成 byte[]
+            stream.Seek(0, SeekOrigin.Begin);
             byte[] bytes = new byte[stream.Length];
-            // A single Read may return fewer bytes than requested, and the stream must support
-            // Length and Seek. The stream is rewound afterwards so the caller can read it again.
-            stream.Read(bytes, 0, bytes.Length);
+            // The stream must support Length and Seek. It is read from its start until every byte
+            // has arrived, and rewound afterwards so the caller can read it again.
+            int offset = 0;
+            int read;
+            while (offset < bytes.Length && (read = stream.Read(bytes, offset, bytes.Length - offset)) > 0)
+            {
+                offset += read;
+            }
             // 设置当前流的位置为流的开始
             stream.Seek(0, SeekOrigin.Begin);
 
