@@ -271,8 +271,9 @@ namespace RenviRo.Tools
                 {
                     for (int i = 0; i < printerModel.CopyNumber; i++)
                     {
-                        if (isCancel)
+                        if (isCancel || Global.isCancel)
                         {
+                            serialPort.Close();
                             return false;
                         }
                         serialPort.Write(open384, 0, open384.Length);
@@ -289,6 +290,10 @@ namespace RenviRo.Tools
             }
             catch (Exception ex)
             {
+                if (serialPort != null)
+                {
+                    serialPort.Close();
+                }
                 System.Windows.MessageBox.Show("错误报告：" + ex.Message);
                 return false;
             }
@@ -430,7 +435,7 @@ namespace RenviRo.Tools
             if (mmWidth > chandu)
             {
                 mmWidth  = (int)chandu;
-                grayBitmap = ImageHelper.GetCutOutBitmap(b2, 0, 0, 384, mmHeight);
+                grayBitmap = ImageHelper.GetCutOutBitmap(b2, 0, 0, 384, b2.Height);
             }
             else
             {
