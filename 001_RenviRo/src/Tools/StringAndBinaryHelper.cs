@@ -92,7 +92,11 @@ namespace RenviRo.Tools
                 string str64 = base64Data;
                 byte[] t = Convert.FromBase64String(str64);
                 MemoryStream ms = new MemoryStream(t);
-                Bitmap bmp = new Bitmap(ms);
+                Bitmap bmp;
+                using (Bitmap decoded = new Bitmap(ms))
+                {
+                    bmp = new Bitmap(decoded);
+                }
                 ms.Close();
                 bitmap = bmp;
                 return bitmap;
