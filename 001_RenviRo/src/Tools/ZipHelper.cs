@@ -40,15 +40,15 @@ namespace RenviRo.Tools
                     {
                         continue;
                     }
-                    if (directoryName != " ")
+                    if (directoryName != "")
                     {
-                        if (!Directory.Exists(fileDir + "\\" + directoryName))
+                        rootDir = fileDir + "\\" + directoryName;
+                        if (!Directory.Exists(rootDir))
                         {
-                            rootDir = fileDir + "\\" + directoryName;
                             Directory.CreateDirectory(rootDir);
                         }
                     }
-                    else if (directoryName == " " && fileName != "")
+                    else if (directoryName == "" && fileName != "")
                     {
                         rootDir = fileDir;
                         mssage = fileName;
