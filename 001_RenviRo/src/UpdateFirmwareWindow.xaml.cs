@@ -27,6 +27,7 @@ namespace RenviRo
     {
 
         FirmwareVersionModel firmwareVersionModel = null;
+        bool isCompleted = false;
 
         public delegate void TransfDelegate(bool isUpdate);
         public event TransfDelegate TransfEvent;
@@ -111,7 +112,7 @@ namespace RenviRo
 
         private void Window_Closed(object sender, EventArgs e)
         {
-            TransfEvent(false);
+            TransfEvent(isCompleted);
             Close();
         }
 
@@ -201,6 +202,7 @@ namespace RenviRo
                 this.Dispatcher.Invoke(new Action(() =>
                 {
                     lab_pro.Content = "更新失败，请重试。";
+                    btn_Complete.Visibility = Visibility.Collapsed;
                     btn_submit.Content = "重试";
                     btn_submit.Visibility = Visibility.Visible;
                     if (firmwareVersionModel.IsForce == false)
@@ -250,7 +252,7 @@ namespace RenviRo
 
         private void btn_Complete_Click(object sender, RoutedEventArgs e)
         {
-            TransfEvent(true);
+            isCompleted = true;
             Close();
         }
 
@@ -315,6 +317,7 @@ namespace RenviRo
                         this.Dispatcher.Invoke(new Action(() =>
                         {
                             btn_cancel.Content = "关闭";
+                            btn_Complete.Visibility = Visibility.Collapsed;
                             grid_pre.Visibility = Visibility.Collapsed;
                             grid_end.Visibility = Visibility.Visible;
                             tb_end_title.Text = "更新失败";
@@ -330,6 +333,7 @@ namespace RenviRo
                         this.Dispatcher.Invoke(new Action(() =>
                         {
                             btn_cancel.Content = "关闭";
+                            btn_Complete.Visibility = Visibility.Collapsed;
                             grid_pre.Visibility = Visibility.Collapsed;
                             grid_end.Visibility = Visibility.Visible;
                             tb_end_title.Text = "更新失败";
@@ -338,6 +342,18 @@ namespace RenviRo
                         return;
                     }
 
+                }
+                else
+                {
+                    this.Dispatcher.Invoke(new Action(() =>
+                    {
+                        btn_cancel.Content = "关闭";
+                        btn_Complete.Visibility = Visibility.Collapsed;
+                        grid_pre.Visibility = Visibility.Collapsed;
+                        grid_end.Visibility = Visibility.Visible;
+                        tb_end_title.Text = "更新失败";
+                        btn_cancel.Visibility = Visibility.Visible;
+                    }));
                 }
                 sr.Close();
 
