@@ -556,11 +556,12 @@ namespace RenviRo.UserControlDemo
                 // The id is assigned before recursing so that every .lbl file found inside this
                 // folder gets it as its ParentId. Folders become Level 0 categories with ParentId
                 // "0", and files become Level 1 templates.
-                parentId = Guid.NewGuid().ToString();
+                string dirId = Guid.NewGuid().ToString();
+                parentId = dirId;
                 getPath(dir.FullName);
                 LableTemplateModel lableTemplateModel = new LableTemplateModel()
                 {
-                    LableId = parentId,
+                    LableId = dirId,
                     LableName = dir.Name,
                     Path = dir.FullName,
                     ParentId = "0",
