@@ -105,10 +105,14 @@ namespace Update
                 }
                 catch
                 {
+                    throw;
                 }
             }
             catch (Exception ex)
             {
+                MessageBox.Show("请关闭程序并重新启动或联系系统维护人员！");
+                Application.Current.Shutdown();
+                Environment.Exit(0);
             }
         }
         #endregion
@@ -118,6 +122,10 @@ namespace Update
         {
             try
             {
+                if (e.Cancelled || e.Error != null)
+                {
+                    throw e.Error ?? new OperationCanceledException();
+                }
                 if (e.UserState != null)
                 {
                     this.lab_pro.Content = e.UserState.ToString() + ",下载完成";
