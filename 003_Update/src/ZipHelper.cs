@@ -37,7 +37,12 @@ namespace Update
                     }
                     string directoryName = Path.GetDirectoryName(theEntry.Name);
                     string fileName = Path.GetFileName(theEntry.Name);
-                    if (directoryName != " ")
+                    string fullDir = Path.GetFullPath(fileDir + "\\");
+                    if (!Path.GetFullPath(fileDir + "\\" + theEntry.Name).StartsWith(fullDir, StringComparison.OrdinalIgnoreCase))
+                    {
+                        continue;
+                    }
+                    if (directoryName != "")
                     {
                         path = fileDir + "\\" + directoryName;
                         if (!Directory.Exists(path))
@@ -45,7 +50,7 @@ namespace Update
                             Directory.CreateDirectory(path);
                         }
                     }
-                    else if (directoryName == " " && fileName != "")
+                    else if (directoryName == "" && fileName != "")
                     {
                         path = fileDir;
                         rootFile = fileName;
