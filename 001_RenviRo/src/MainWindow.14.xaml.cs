@@ -544,7 +544,6 @@ namespace RenviRo
                     double maxControlTop = 0;
                     double maxControlHeight = 0;
                     double allControlIsHeight = 0;
-                    int indexNumber = 0;
                     foreach (FrameworkElement item in elementGird.Children)
                     {
                         if (checkAllList.Contains(item.Name))
@@ -572,8 +571,6 @@ namespace RenviRo
                                 minControlHeight = item.ActualHeight;
                             }
                         }
-
-                        indexNumber++;
                     }
                     double residueValue = (maxControlTop - minControlTop) - minControlHeight;
                     // The free space is the span from the top of the first item to the bottom of
@@ -659,7 +656,6 @@ namespace RenviRo
                     double maxControlLeft = 0;
                     double maxControlHeight = 0;
                     double allControlIsHeight = 0;
-                    int indexNumber = 0;
                     foreach (FrameworkElement item in elementGird.Children)
                     {
                         if (checkAllList.Contains(item.Name))
@@ -685,8 +681,6 @@ namespace RenviRo
                                 minControlHeight = item.ActualWidth;
                             }
                         }
-
-                        indexNumber++;
                     }
                     double residueValue = (maxControlLeft - minControlLeft) - minControlHeight;
                     double allNrvValue = (((maxControlLeft - minControlLeft) + maxControlHeight) - allControlIsHeight);
