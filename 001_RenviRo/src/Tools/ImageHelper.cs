@@ -80,7 +80,7 @@ namespace RenviRo.Tools
                 {
                     // The source pixels are read as 32bpp premultiplied ARGB through GetBitmap and
                     // then re-encoded as JPEG.
-                    System.Drawing.Bitmap bmp = new System.Drawing.Bitmap((System.Drawing.Image)ImageHelper.GetBitmap(img));
+                    System.Drawing.Bitmap bmp = new System.Drawing.Bitmap(ImageHelper.GetBitmap(img));
                     bmp.Save(ms, ImageFormat.Jpeg);
                     data = new byte[ms.Length];
                     ms.Position = 0;
