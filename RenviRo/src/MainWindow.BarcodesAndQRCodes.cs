@@ -165,8 +165,8 @@ namespace RenviRo
                 }
 
 
-                DPI ph = new DPI();
-                float dpi = ph.Dpi_y;
+                DPI dpiConvert = new DPI();
+                float dpi = dpiConvert.Dpi_y;
                 // 30 points converted to pixels at the vertical DPI gives the initial height for a
                 // new barcode. At 96 dpi this is 30 * 96 / 72 = 40 px.
                 double height = 30 * dpi / 72;
@@ -689,7 +689,7 @@ namespace RenviRo
                     // The selected label width has the form "<number>mm". Splitting at 'm' leaves
                     // the number, so "60mm" gives 60 millimetres.
                     double printSize = double.Parse(cb_lableWidth.SelectedValue.ToString().Split('m')[0]);
-                    double printWidth = ph.GetMmToPx(printSize);
+                    double printWidth = dpiConvert.GetMmToPx(printSize);
                     // 定位位置
                     if (isHorizontal)
                     {

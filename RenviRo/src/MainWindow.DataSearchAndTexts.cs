@@ -325,8 +325,8 @@ namespace RenviRo
                             // The label width is read from combo text such as "60mm": everything
                             // before the first 'm' is parsed as millimetres.
                             double nowWidth = double.Parse(cb_lableWidth.SelectedValue.ToString().Split('m')[0]);
-                            DPI dHusk = new DPI();
-                            double lableWidth = dHusk.GetMmToPx(nowWidth);
+                            DPI dpiConvert = new DPI();
+                            double lableWidth = dpiConvert.GetMmToPx(nowWidth);
 
                             // When the label is centred in the tab area, the leftover space is
                             // cancelled out with a negative margin on the axis perpendicular to
@@ -538,11 +538,11 @@ namespace RenviRo
                     //超过标签长度则换行
                     if (LableLenth.IsEnabled)
                     {
-                        DPI dHusk = new DPI();
+                        DPI dpiConvert = new DPI();
                         // If the next position would pass the usable label length (the length in
                         // px minus the blank margin), it wraps to a new line below. In vertical
                         // mode it wraps to a new column.
-                        double maxLength = dHusk.GetMmToPx((double)LableLenth.Value.Value) - dBlankPX;
+                        double maxLength = dpiConvert.GetMmToPx((double)LableLenth.Value.Value) - dBlankPX;
                         if (left >= maxLength)
                         {
                             left = 0;
@@ -569,8 +569,8 @@ namespace RenviRo
                     //超过标签长度则换列
                     if (LableLenth.IsEnabled)
                     {
-                        DPI dHusk = new DPI();
-                        double maxLength = dHusk.GetMmToPx((double)LableLenth.Value.Value) - dBlankPX;
+                        DPI dpiConvert = new DPI();
+                        double maxLength = dpiConvert.GetMmToPx((double)LableLenth.Value.Value) - dBlankPX;
                         if (top >= maxLength)
                         {
                             top = 0;
@@ -816,8 +816,8 @@ namespace RenviRo
                     //判断长度是否超过标签指定宽度
                     if (LableLenth.IsEnabled)
                     {
-                        DPI dHusk = new DPI();
-                        float dpi = dHusk.Dpi_x;
+                        DPI dpiConvert = new DPI();
+                        float dpi = dpiConvert.Dpi_x;
 
                         double lableLenth = (double)LableLenth.Value.Value;
                         // The label length is converted from mm to px (mm × dpi / 25.4), and the
