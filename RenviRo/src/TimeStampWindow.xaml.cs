@@ -134,8 +134,8 @@ namespace RenviRo
             timeDic.Add(2, "yyyy年MM月dd日");
             timeDic.Add(3, "yy/MM/dd");
             timeDic.Add(4, "yyyy年MM月");
-            timeDic.Add(5, "hh时mm分ss秒");
-            timeDic.Add(6, "hh时mm分");
+            timeDic.Add(5, "HH时mm分ss秒");
+            timeDic.Add(6, "HH时mm分");
             timeDic.Add(7, "hh:mm");
             timeDic.Add(8, "yyyy年MM月dd日");
             timeDic.Add(9, "yyyy年MM月dd日");
