@@ -64,13 +64,13 @@ namespace RenviRo.Tools
                                         model.productIconUrl = jp.Value.ToString().Trim(new char[] { '"' });
                                         break;
                                     case "supportPc":
-                                        // Only the exact text "true" sets the flag. Any other
-                                        // spelling or casing, or a missing property, leaves it
-                                        // false.
-                                        model.supportPc = jp.Value.ToString().Trim(new char[] { '"' }) == "true" ? true : false;
+                                        // The text "true" in any casing (a JSON true reads as
+                                        // "True") sets the flag. Any other value, or a missing
+                                        // property, leaves it false.
+                                        model.supportPc = jp.Value.ToString().Trim(new char[] { '"' }).ToLower() == "true" ? true : false;
                                         break;
                                     case "supportMobile":
-                                        model.supportMobile = jp.Value.ToString().Trim(new char[] { '"' }) == "true" ? true : false;
+                                        model.supportMobile = jp.Value.ToString().Trim(new char[] { '"' }).ToLower() == "true" ? true : false;
                                         break;
                                     case "productId":
                                         model.productId = jp.Value.ToString().Trim(new char[] { '"' });
@@ -91,7 +91,7 @@ namespace RenviRo.Tools
                                         model.updateDatetime = jp.Value.ToString().Trim(new char[] { '"' });
                                         break;
                                     case "supportHeatSensitive":
-                                        model.supportHeatSensitive = jp.Value.ToString().Trim(new char[] { '"' }) == "true" ? true : false;
+                                        model.supportHeatSensitive = jp.Value.ToString().Trim(new char[] { '"' }).ToLower() == "true" ? true : false;
                                         break;
                                 }
                             }
@@ -699,26 +699,27 @@ namespace RenviRo.Tools
                                         appInfoModel.FirmwareVersion = jp.Value.ToString().Trim(new char[] { '"' });
                                         break;
                                     case "isUpdate":
-                                        // Only the exact text "true" sets IsUpdate or IsForce. Any
-                                        // other value leaves them false.
-                                        appInfoModel.IsUpdate = jp.Value.ToString().Trim(new char[] { '"' }) == "true" ? true : false;
+                                        // Only the text "true", in any casing, sets IsUpdate or
+                                        // IsForce. Any other value leaves them false.
+                                        appInfoModel.IsUpdate = jp.Value.ToString().Trim(new char[] { '"' }).ToLower() == "true" ? true : false;
                                         break;
                                     case "updateLog":
                                         appInfoModel.UpdateLog = jp.Value.ToString().Trim(new char[] { '"' });
                                         break;
                                     case "isForce":
-                                        appInfoModel.IsForce = jp.Value.ToString().Trim(new char[] { '"' }) == "true" ? true : false;
+                                        appInfoModel.IsForce = jp.Value.ToString().Trim(new char[] { '"' }).ToLower() == "true" ? true : false;
                                         break;
                                     case "newMd5":
                                         appInfoModel.NewMd5 = jp.Value.ToString().Trim(new char[] { '"' });
                                         break;
-                                    // A "null" text becomes 0. Any other non-numeric text makes
-                                    // Convert.ToInt32 throw. Because the model already exists, the
-                                    // caller then gets it partly filled: the properties before
-                                    // targetSize are set and the ones after it are not.
+                                    // A "null" text or a JSON null (empty text) becomes 0. Any
+                                    // other non-numeric text makes Convert.ToInt32 throw. Because
+                                    // the model already exists, the caller then gets it partly
+                                    // filled: the properties before targetSize are set and the ones
+                                    // after it are not.
                                     case "targetSize":
                                         //由后台数据空的时候没有返回值，判断下,如果为空的话，那么将参数设为0
-                                        appInfoModel.TargetSize = jp.Value.ToString() != "null" ? Convert.ToInt32(jp.Value.ToString().Trim(new char[] { '"' })) : 0;
+                                        appInfoModel.TargetSize = jp.Value.ToString() != "null" && jp.Value.ToString() != "" ? Convert.ToInt32(jp.Value.ToString().Trim(new char[] { '"' })) : 0;
                                         break;
                                     case "url":
                                         appInfoModel.Url = jp.Value.ToString().Trim(new char[] { '"' });
@@ -787,29 +788,29 @@ namespace RenviRo.Tools
                                         firmwareVersionModel.UpdateDatetime = jp.Value.ToString().Trim(new char[] { '"' });
                                         break;
                                     case "status":
-                                        // Status is compared without regard to case, so "True" and
-                                        // "true" both count. IsUpdate and IsForce below need exact
-                                        // lower-case "true".
+                                        // Status, IsUpdate and IsForce are compared without regard
+                                        // to case, so "True" and "true" both count.
                                         firmwareVersionModel.Status = jp.Value.ToString().Trim(new char[] { '"' }).ToLower() == "true" ? true : false;
                                         break;
                                     case "isUpdate":
-                                        firmwareVersionModel.IsUpdate = jp.Value.ToString().Trim(new char[] { '"' }) == "true" ? true : false;
+                                        firmwareVersionModel.IsUpdate = jp.Value.ToString().Trim(new char[] { '"' }).ToLower() == "true" ? true : false;
                                         break;
                                     case "updateLog":
                                         firmwareVersionModel.UpdateLog = jp.Value.ToString().Trim(new char[] { '"' });
                                         break;
                                     case "isForce":
-                                        firmwareVersionModel.IsForce = jp.Value.ToString().Trim(new char[] { '"' }) == "true" ? true : false;
+                                        firmwareVersionModel.IsForce = jp.Value.ToString().Trim(new char[] { '"' }).ToLower() == "true" ? true : false;
                                         break;
                                     case "md5":
                                         firmwareVersionModel.Md5 = jp.Value.ToString().Trim(new char[] { '"' });
                                         break;
                                     // Here the quotes are trimmed before the "null" check, so a
-                                    // quoted "null" also gives 0. Other non-numeric text throws
-                                    // and returns the partly filled model.
+                                    // quoted "null" also gives 0, as does a JSON null (empty text).
+                                    // Other non-numeric text throws and returns the partly filled
+                                    // model.
                                     case "targetSize":
                                         //由后台数据空的时候没有返回值，判断下,如果为空的话，那么将参数设为0
-                                        firmwareVersionModel.TargetSize = jp.Value.ToString().Trim(new char[] { '"' }) == "null" ? 0 : Convert.ToInt32(jp.Value.ToString().Trim(new char[] { '"' }));
+                                        firmwareVersionModel.TargetSize = jp.Value.ToString().Trim(new char[] { '"' }) == "null" || jp.Value.ToString() == "" ? 0 : Convert.ToInt32(jp.Value.ToString().Trim(new char[] { '"' }));
                                         break;
                                     case "url":
                                         firmwareVersionModel.Url = jp.Value.ToString().Trim(new char[] { '"' });
