@@ -378,9 +378,9 @@ namespace RenviRo.Tools
             }
             else if (item is RichTextBox)//文本
             {
-                // A bare RichTextBox is written without the RTF payload, deleteLine or
-                // isWhiteOnBlack. The loaders still default isWhiteOnBlack to "false", but they
-                // require deleteLine and textControl, so reading such an entry back throws.
+                // A bare RichTextBox (a text box copied from its own menu) is written without the
+                // RTF payload (an empty textControl) or isWhiteOnBlack, which the loaders default
+                // to "false". Its font size is the one in its Tag, as the other text branches write.
                 RichTextBox myRichTextBox = item as RichTextBox;
                 TextRange textRange = new TextRange(myRichTextBox.Document.ContentStart, myRichTextBox.Document.ContentEnd);
                 string strContent = "";
@@ -404,9 +404,9 @@ namespace RenviRo.Tools
                 strBuilder.Append("\"metaData\": { ");
                 strBuilder.AppendFormat("\"type\":\"{0}\",", "text");
                 strBuilder.Append("\"textInfo\":{");
-                strBuilder.AppendFormat("\"textContent\": \"{0}\",\"fontSize\" : \"{1}\",\"fontId\":\"{2}\",\"fontName\": \"{3}\",\"fontUrl\": \"{4}\",\"fontAli\": \"{5}\",\"isBold\": {6},\"isItalic\": {7},\"isUnderLine\": {8},\"fontSpacing\":{9},\"lineSpacing\":{10},\"autoWrap\":{11}",
-                                        strContent,
-                                        myRichTextBox.FontSize,
+                strBuilder.AppendFormat("\"textContent\": \"{0}\",\"fontSize\" : \"{1}\",\"fontId\":\"{2}\",\"fontName\": \"{3}\",\"fontUrl\": \"{4}\",\"fontAli\": \"{5}\",\"isBold\": \"{6}\",\"isItalic\": \"{7}\",\"isUnderLine\": \"{8}\",\"fontSpacing\":{9},\"lineSpacing\":{10},\"autoWrap\":{11},\"deleteLine\":false,\"textControl\":\"\"",
+                                        System.Web.HttpUtility.JavaScriptStringEncode(strContent),
+                                        (myRichTextBox.Tag as TextPropertyModel)?.FontSize ?? myRichTextBox.FontSize.ToString(),
                                         "",
                                         myRichTextBox.FontFamily.ToString(),
                                         "http://fonts.example/upload_file/common/typeface/2558473750708288.ttf",
