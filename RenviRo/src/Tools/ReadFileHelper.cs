@@ -28,8 +28,8 @@ namespace RenviRo.Tools
             List<string> lstSheetName = new List<string>();
 
             // The provider is picked only by the last four characters of the path. ".xlsx" uses
-            // ACE with the first row as headers (HDR=YES), and anything else, including ".xls",
-            // uses Jet with no header row. A path shorter than four characters throws here.
+            // ACE and anything else, including ".xls", uses Jet, both with the first row as
+            // headers (HDR=YES). A path shorter than four characters throws here.
             if (FileName.Substring(FileName.Length - 4).ToLower() == "xlsx")
                 odbcexcel = new OleDbConnection
                     ("Provider=Microsoft.ACE.OLEDB.12.0;Data Source = " + FileName
@@ -37,7 +37,7 @@ namespace RenviRo.Tools
             else
                 odbcexcel = new OleDbConnection
                     ("Provider=Microsoft.Jet.OLEDB.4.0;Data Source = " + FileName
-                    + ";Extended Properties = 'Excel 8.0;HDR=NO;IMEX=1';");
+                    + ";Extended Properties = 'Excel 8.0;HDR=YES;IMEX=1';");
 
             // The connection is closed before this method returns.
             odbcexcel.Open();
@@ -114,7 +114,7 @@ namespace RenviRo.Tools
             else
                 odbcexcel = new OleDbConnection
                     ("Provider=Microsoft.Jet.OLEDB.4.0;Data Source = " + FileName
-                    + ";Extended Properties = 'Excel 8.0;HDR=NO;IMEX=1';");
+                    + ";Extended Properties = 'Excel 8.0;HDR=YES;IMEX=1';");
 
             odbcexcel.Open();
 
