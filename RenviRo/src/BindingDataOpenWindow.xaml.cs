@@ -830,9 +830,9 @@ namespace RenviRo
                     string str = "";
                     if (colName != "(无)")
                     {
-                        // The preview always takes the data table's first row here, whichever
-                        // source row is selected below.
-                        str = bindingDataModel.dtSource.Rows[0][colName].ToString();
+                        // The preview takes the selected source row; with no row (an empty
+                        // table) the control keeps its own content.
+                        str = dg_Source.SelectedIndex >= 0 ? bindingDataModel.dtSource.Rows[dg_Source.SelectedIndex][colName].ToString() : controlDic[oldKey];
 
                         // tempDic maps control key → bound column name; it decides which controls
                         // dataGrid1_SelectionChanged refreshes when the source row changes.
