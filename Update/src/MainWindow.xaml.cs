@@ -225,7 +225,7 @@ namespace Update
             }
         }
 
-        private void Window_Closed(object sender, EventArgs e)
+        private void Window_Closing(object sender, CancelEventArgs e)
         {
             if (!isUpdateState)
             {
@@ -235,7 +235,8 @@ namespace Update
 
                     if (StaticClass.IsForce)
                     {
-                        this.Close();
+                        // 强制更新：窗口照常关闭，不重启设计器
+                        return;
                     }
                     else
                     {
@@ -277,6 +278,11 @@ namespace Update
                             Environment.Exit(0);
                         }
                     }
+                }
+                else
+                {
+                    // 取消：窗口不关，继续下载更新
+                    e.Cancel = true;
                 }
             }
         }
