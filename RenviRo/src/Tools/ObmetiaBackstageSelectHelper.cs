@@ -588,16 +588,16 @@ namespace RenviRo.Tools
             // body, so both come from the same instance.
             request.ContentType = "multipart/form-data; boundary=" + multiPartFormData.Boundary;
             request.Method = "POST";
-            // Opening and writing the request stream happens before the try block. Connection or
-            // write failures here propagate to the caller instead of returning an empty string.
-            Stream requestStream = request.GetRequestStream();
-            foreach (byte b in multiPartFormData.GetFormData())
-                requestStream.WriteByte(b);
-
-            requestStream.Close();
-
              try
              {
+                // Opening and writing the request stream are inside the try, so a connection or
+                // write failure is logged and returns an empty string.
+                Stream requestStream = request.GetRequestStream();
+                foreach (byte b in multiPartFormData.GetFormData())
+                    requestStream.WriteByte(b);
+
+                requestStream.Close();
+
                 HttpWebResponse response = (HttpWebResponse)request.GetResponse();
                 Stream responseStream = response.GetResponseStream();
                 StreamReader myStreamReader = new StreamReader(responseStream, Encoding.UTF8);
